@@ -166,3 +166,181 @@ public class GameInputAxis : GameInputField {
 		return v;
 	}
 }
+
+[Serializable]
+public class GameInputController {
+	public GameInputKey back, select, left, right, up, down, jump, attack, rest, inventory;
+	public GameInputAxis walk, climb;
+
+	GameInputKey editing;
+	bool editingStarted; // the key being edited was chosen this frame
+
+	// Keyboard/gamepad focus of the menu buttons drawn through Button, counted in the Repaint pass.
+	bool hFocus;
+	int focus = -1;
+	int focusCount, focusIndex;
+	bool focusPressed, lastSelected;
+
+	public GameInputController() {
+		ResetToDefaults();
+	}
+
+	GameInputKey[] Keys() {
+		return new GameInputKey[] { back, select, left, right, up, down, jump, attack, rest, inventory };
+	}
+
+	public void ResetToDefaults() {
+		back = new GameInputKey(KeyCode.Escape, KeyCode.JoystickButton1, "Back", "Leave a menu");
+		select = new GameInputKey(KeyCode.Return, KeyCode.JoystickButton0, "Select", "Press the chosen menu button");
+		left = new GameInputKey(KeyCode.LeftArrow, "Horizontal", false, "Left", "Walk left");
+		right = new GameInputKey(KeyCode.RightArrow, "Horizontal", true, "Right", "Walk right");
+		up = new GameInputKey(KeyCode.UpArrow, "Vertical", true, "Up", "Climb up");
+		down = new GameInputKey(KeyCode.DownArrow, "Vertical", false, "Down", "Climb down");
+		jump = new GameInputKey(KeyCode.Space, KeyCode.JoystickButton2, "Jump", "Jump over gaps and creatures");
+		attack = new GameInputKey(KeyCode.A, KeyCode.JoystickButton3, "Attack", "Attack what is ahead");
+		rest = new GameInputKey(KeyCode.R, "Rest", "Rest until healed");
+		inventory = new GameInputKey(KeyCode.I, KeyCode.JoystickButton4, "Inventory", "Open the inventory");
+		walk = new GameInputAxis("Horizontal", "Walk", "Stick: walk left and right");
+		climb = new GameInputAxis("Vertical", false, "Climb", "Stick: climb up and down");
+		editing = null;
+	}
+
+	public void Update() {
+		foreach(var k in Keys()) {
+			k.ClearEvents();
+			var now = false;
+			if(!string.IsNullOrEmpty(k.joyAxis)) {
+				var a = Input.GetAxisRaw(k.joyAxis);
+				now = k.joyAxisPositive ? a > .1f : a < -.1f;
+			}
+			k.joyAxisDown = now && !k.joyAxisLastFrame;
+			k.joyAxisUp = !now && k.joyAxisLastFrame;
+			k.joyAxisLastFrame = now;
+		}
+		focusCount = focusIndex;
+		focusIndex = 0;
+		if(editing == null && focusCount > 0) {
+			var move = down.Down() || (hFocus && right.Down()) ? 1 : up.Down() || (hFocus && left.Down()) ? -1 : 0;
+			if(move != 0)
+				focus = focus < 0 ? (move > 0 ? 0 : focusCount - 1) : (focus + move + focusCount) % focusCount;
+		}
+		if(focus >= focusCount)
+			focus = -1;
+		focusPressed = focus >= 0 && editing == null && select.Down();
+		lastSelected = false;
+		hFocus = false;
+		editingStarted = false;
+	}
+
+	bool Focus(bool clicked) {
+		if(Event.current.type != EventType.Repaint)
+			return clicked;
+		lastSelected = focusIndex++ == focus && focusPressed && GUI.enabled;
+		return clicked || lastSelected;
+	}
+	public void AllowHFocus(bool allow) {
+		hFocus = allow;
+	}
+	// Whether the button just drawn has the focus and was chosen by a key or gamepad press this frame.
+	public bool FocusSelected() {
+		return Event.current.type == EventType.Repaint && lastSelected;
+	}
+
+	public bool Button(string text, params GUILayoutOption[] options) {
+		return Focus(GUILayout.Button(text, options));
+	}
+	public bool Button(string text, GUIStyle style, params GUILayoutOption[] options) {
+		return Focus(GUILayout.Button(text, style, options));
+	}
+	public bool Button(GUIContent content, params GUILayoutOption[] options) {
+		return Focus(GUILayout.Button(content, options));
+	}
+	public bool Button(GUIContent content, GUIStyle style, params GUILayoutOption[] options) {
+		return Focus(GUILayout.Button(content, style, options));
+	}
+	public bool Button(Texture image, params GUILayoutOption[] options) {
+		return Focus(GUILayout.Button(image, options));
+	}
+	public bool Button(Texture image, GUIStyle style, params GUILayoutOption[] options) {
+		return Focus(GUILayout.Button(image, style, options));
+	}
+	public bool Toggle(bool value, string text, params GUILayoutOption[] options) {
+		return GUILayout.Toggle(value, text, options);
+	}
+	public bool Toggle(bool value, string text, GUIStyle style, params GUILayoutOption[] options) {
+		return GUILayout.Toggle(value, text, style, options);
+	}
+	public string TextField(string text, params GUILayoutOption[] options) {
+		return GUILayout.TextField(text, options);
+	}
+	public string TextField(string text, int maxLength, params GUILayoutOption[] options) {
+		return Cut(GUILayout.TextField(text, options), maxLength);
+	}
+	public string TextField(string text, int maxLength, GUIStyle style, params GUILayoutOption[] options) {
+		return Cut(GUILayout.TextField(text, style, options), maxLength);
+	}
+	public string PasswordField(string text, int maxLength, params GUILayoutOption[] options) {
+		return Cut(GUILayout.PasswordField(text, '*', options), maxLength);
+	}
+	static string Cut(string s, int maxLength) {
+		return s.Length > maxLength ? s.Substring(0, maxLength) : s;
+	}
+	public float HorizontalSlider(float value, float min, float max, float step, params GUILayoutOption[] options) {
+		var v = GUILayout.HorizontalSlider(value, min, max, options);
+		return step > 0 ? Mathf.Round(v / step) * step : v;
+	}
+
+	// The key editor of the Controls options: choose a key, then press the new one (Escape cancels).
+	public void DoGUI() {
+		foreach(var k in Keys()) {
+			GUILayout.BeginHorizontal();
+			GUILayout.Label(k.label, GUILayout.Width(100));
+			if(Button(k == editing ? "Press a key..." : k.FullLabelText(true), GUILayout.Width(200))) {
+				editing = k;
+				editingStarted = true;
+			}
+			GUILayout.Label(k.description);
+			GUILayout.EndHorizontal();
+		}
+		foreach(var a in new GameInputAxis[] { walk, climb })
+			GUILayout.Label(a.label + " (" + a.axisname + "): " + a.description);
+		if(editing == null || editingStarted)
+			return;
+		var pressed = KeyCode.None;
+		if(Event.current.type == EventType.KeyDown && Event.current.keyCode != KeyCode.None) {
+			pressed = Event.current.keyCode;
+			Event.current.Use();
+		}
+		for(var j = KeyCode.JoystickButton0; j <= KeyCode.JoystickButton19; j++)
+			if(Input.GetKeyDown(j))
+				pressed = j;
+		if(pressed == KeyCode.Escape)
+			editing = null;
+		else if(pressed != KeyCode.None) {
+			if(GameInputKey.IsJoystick(pressed) && string.IsNullOrEmpty(editing.joyAxis))
+				editing.altKey = pressed;
+			else
+				editing.key = pressed;
+			editing = null;
+		}
+	}
+	public void ClearEditing() {
+		editing = null;
+	}
+
+	public void SaveToPrefs() {
+		foreach(var k in Keys())
+			PlayerPrefs.SetString("input." + k.label, k.key + "," + k.altKey);
+		PlayerPrefs.Save();
+	}
+	public void LoadFromPrefs() {
+		foreach(var k in Keys()) {
+			var s = PlayerPrefs.GetString("input." + k.label, string.Empty).Split(',');
+			KeyCode key, altKey;
+			if(s.Length == 2 && Enum.TryParse(s[0], out key) && Enum.TryParse(s[1], out altKey)) {
+				k.key = key;
+				k.altKey = altKey;
+			}
+		}
+	}
+}

@@ -1,0 +1,3 @@
+public enum CharacterState {
+	Idle, Walking, Jumping, Climbing,
+}

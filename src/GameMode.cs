@@ -1,0 +1,5 @@
+public enum GameMode {
+	Single = 0,
+	CoOp = 1,
+	Compete = 2,
+}

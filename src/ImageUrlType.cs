@@ -1,0 +1,3 @@
+public enum ImageUrlType {
+	Custom, GravatarOrWavatar, Identicon, MonsterID, Wavatar, Retro,
+}

@@ -1,0 +1,3 @@
+public enum UIMode {
+	None, Menus, Generation, Loading,
+}

@@ -1,0 +1,12 @@
+// Stand-in for the Unity engine (UnityEngine), written for this project: not Unity's code.
+
+namespace UnityEngine {
+	public class AsyncOperation : YieldInstruction {
+		internal bool done;
+
+		public bool isDone => done;
+		public float progress => done ? 1f : 0f;
+
+		public int priority { get; set; }
+	}
+}

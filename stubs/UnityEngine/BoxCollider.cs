@@ -1,0 +1,10 @@
+// Stand-in for the Unity engine (UnityEngine), written for this project: not Unity's code.
+
+namespace UnityEngine {
+	public class BoxCollider : Collider {
+		public Vector3 center;
+		public Vector3 size = Vector3.one;
+
+		public override Bounds bounds => new Bounds(transform.position + center, size);
+	}
+}

@@ -1,0 +1,9 @@
+// Stand-in for the Unity engine (UnityEngine), written for this project: not Unity's code.
+
+namespace UnityEngine {
+	public class Collider : Component {
+		public bool enabled = true;
+
+		public virtual Bounds bounds => new Bounds(transform.position, Vector3.zero);
+	}
+}

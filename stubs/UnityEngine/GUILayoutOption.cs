@@ -1,0 +1,22 @@
+// Stand-in for the Unity engine (UnityEngine), written for this project: not Unity's code.
+
+namespace UnityEngine {
+	public sealed class GUILayoutOption {
+		internal enum Type {
+			Width,
+			Height,
+			MinWidth,
+			MaxWidth,
+			ExpandWidth,
+			ExpandHeight
+		}
+
+		internal readonly Type type;
+		internal readonly object value;
+
+		internal GUILayoutOption(Type type, object value) {
+			this.type = type;
+			this.value = value;
+		}
+	}
+}

@@ -1,0 +1,16 @@
+// Stand-in for the Unity engine (UnityEngine), written for this project: not Unity's code.
+
+namespace UnityEngine {
+	public sealed class HostData {
+		public bool useNat;
+		public string gameType;
+		public string gameName;
+		public int connectedPlayers;
+		public int playerLimit;
+		public string[] ip;
+		public int port;
+		public bool passwordProtected;
+		public string comment;
+		public string guid;
+	}
+}

@@ -1,0 +1,49 @@
+// Stand-in for the Unity engine (UnityEngine), written for this project: not Unity's code.
+
+namespace UnityEngine {
+	public enum NetworkConnectionError {
+		InternalDirectConnectFailed = -5,
+		EmptyConnectTarget = -4,
+		IncorrectParameters = -3,
+		CreateSocketOrThreadFailure = -2,
+		AlreadyConnectedToAnotherServer = -1,
+		NoError = 0,
+		ConnectionFailed = 15,
+		AlreadyConnectedToServer = 16,
+		TooManyConnectedPlayers = 18,
+		RSAPublicKeyMismatch = 21,
+		ConnectionBanned = 22,
+		InvalidPassword = 23,
+		NATTargetNotConnected = 69,
+		NATTargetConnectionLost = 71,
+		NATPunchthroughFailed = 73
+	}
+
+	public static class Network {
+		public static bool isServer { get; private set; }
+		public static bool isClient { get; private set; }
+
+		public static NetworkConnectionError InitializeServer(int connections, int listenPort, bool useNat) {
+			if (listenPort < 1 || listenPort > 65535)
+				return NetworkConnectionError.IncorrectParameters;
+			isServer = true;
+			return NetworkConnectionError.NoError;
+		}
+
+		public static NetworkConnectionError Connect(HostData hostData) {
+			if (hostData == null || hostData.ip == null || hostData.ip.Length == 0 || string.IsNullOrEmpty(hostData.ip[0]))
+				return NetworkConnectionError.EmptyConnectTarget;
+			isClient = true;
+			return NetworkConnectionError.NoError;
+		}
+
+		public static void Disconnect() {
+			isServer = false;
+			isClient = false;
+		}
+
+		internal static void Reset() {
+			Disconnect();
+		}
+	}
+}

@@ -1,0 +1,8 @@
+// Stand-in for the Unity engine (UnityEngine), written for this project: not Unity's code.
+using System;
+
+namespace UnityEngine {
+	[AttributeUsage(AttributeTargets.Field, Inherited = true, AllowMultiple = false)]
+	public abstract class PropertyAttribute : Attribute {
+	}
+}

@@ -1,0 +1,8 @@
+// Stand-in for the Unity engine (UnityEngine), written for this project: not Unity's code.
+
+namespace UnityEngine {
+	public class Texture : Object {
+		public virtual int width { get; set; }
+		public virtual int height { get; set; }
+	}
+}

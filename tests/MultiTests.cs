@@ -1,0 +1,69 @@
+using System;
+using System.IO;
+using UnityEngine;
+using Xunit;
+
+// Multiplayer sits behind guild membership: each test logs in by setting its own guildKey.
+public class MultiTests {
+	static void StartAsMember() {
+		Engine.Reset();
+		PlayerPrefs.path = Path.Combine(Path.GetTempPath(), "prefs-" + Guid.NewGuid().ToString("N") + ".txt");
+		PlayerPrefs.SetString("guildKey", "test-member");
+		PlayerPrefs.Save();
+		TestGame.Start(PlayerPrefs.path);
+	}
+
+	[Fact]
+	public void SetupTogglesChooseTheGameMode() {
+		StartAsMember();
+		UI.instance.GoInto(Menu.MultiplayerSetup);
+		Assert.Contains("toggle on Co-op", Engine.RunUntilIdle());
+		var screen = TestGame.Click("Compete");
+		Assert.Contains("toggle on Compete", screen);
+		Assert.Contains(UI.instance.gameModeDescription[(int)GameMode.Compete], screen);
+		TestGame.Click("Start");
+		Assert.Equal(2, Application.loadedLevel);
+		Assert.Equal(GameMode.Compete, Dungeon.gameMode);
+	}
+
+	// In a game with a server up, Bob offers a shield and the trade menu opens; the player offers what he carries.
+	static (PlayerInfo me, PlayerInfo bob, Item sword, Item shield) StartTrade() {
+		StartAsMember();
+		TestGame.Click("Play");
+		var sword = new GameObject("Sword").AddComponent<Item>();
+		var shield = new GameObject("Shield").AddComponent<Item>();
+		Player.creature.equipmentSlots = new[] { sword, null };
+		Network.InitializeServer(32, 25000, false);
+		UI.instance.OnServerInitialized(); // the engine's message on a started server
+		var me = PlayerInfo.all[0];
+		var bob = new GameObject("Bob").AddComponent<PlayerInfo>();
+		bob.playerName = "Bob";
+		bob.SendOfferItems(me, new[] { shield });
+		var screen = Engine.RunUntilIdle();
+		Assert.Contains("Bob offers...", screen);
+		Assert.Contains("[Shield] (off)", screen);
+		TestGame.Click("Trade items...");
+		return (me, bob, sword, shield);
+	}
+
+	[Fact]
+	public void OfferReachesFriendAndConfirmedTradeSwaps() {
+		var (me, bob, sword, shield) = StartTrade();
+		Assert.Equal(new[] { sword }, me.tradeReceiveItems);
+		bob.ConfirmTradeWith(me);
+		TestGame.Click("Trade!");
+		Assert.Equal(new[] { shield, null }, Player.creature.equipmentSlots);
+		Assert.Equal(UIMode.None, UI.mode);
+		Assert.Empty(bob.tradeReceiveItems);
+	}
+
+	[Fact]
+	public void ClickingAnOfferedItemTakesItBack() {
+		var (me, bob, sword, shield) = StartTrade();
+		Assert.Contains("[Sword]", Engine.screen);
+		var screen = TestGame.Click("Sword");
+		Assert.Empty(me.tradeReceiveItems);
+		Assert.DoesNotContain("[Sword]", screen);
+		Assert.Contains("[Trade!]", screen);
+	}
+}
