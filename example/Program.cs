@@ -33,9 +33,11 @@ public static class Program {
 				break;
 			}
 			case "frames":
+				Console.WriteLine("> " + line);
 				for(int i = int.Parse(arg); i > 1; i--)
 					Engine.Frame();
-				break;
+				Print(Engine.Frame());
+				continue;
 			case "quit": Engine.quitRequested = true; continue;
 			case "": continue;
 			default: Console.WriteLine("unknown command: " + line); continue;

@@ -24,8 +24,11 @@ public static class Scenes {
 		new GameObject("Loader").AddComponent<Loader>();
 		new GameObject("InAppBilling").AddComponent<InAppBilling>();
 		Engine.AddComponent<GeneratedIcons>(new GameObject("GeneratedIcons"), g => g.icons = new[] { Placeholder("sword"), Placeholder("potion") });
-		new GameObject("DesktopOnly").AddComponent<IfMobile>();
-		new GameObject("NotOnDesura").AddComponent<IfSupplier>();
+		var desktopOnly = new GameObject("DesktopOnly");
+		desktopOnly.AddComponent<IfMobile>();
+		var notOnDesura = new GameObject("NotOnDesura");
+		notOnDesura.AddComponent<IfSupplier>();
+		Debug.Log("DesktopOnly " + (desktopOnly.activeSelf ? "active" : "inactive") + ", NotOnDesura " + (notOnDesura.activeSelf ? "active" : "inactive"));
 	}
 
 	static Texture2D Placeholder(string name) {

@@ -44,6 +44,10 @@ public class InAppBilling : MonoBehaviour {
 	public static string fpV; //cached purchase indicator for purchased full product
 
 	public virtual void Awake() {
+		if(instance) { //kept from an earlier load of the menus
+			Destroy(gameObject);
+			return;
+		}
 		instance = this;
 		DontDestroyOnLoad(gameObject);
 		IABAndroid.setShouldVerifyPurchaseReceipts(false);

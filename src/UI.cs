@@ -532,6 +532,9 @@ public partial class UI : MonoBehaviour
                             PlayerPrefs.SetString("guildKey", string.Empty);
                             OpenURL(standaloneBuyUrl, true);
                         }
+                        if (input.Button("Login...")) GoInto(Menu.EnterGuildInfo);
+                        if (input.Button("Join the Guild...")) GoInto(Menu.JoinGuild);
+                        if (input.Button("Enter Game Key...")) GoInto(Menu.CDKey);
                     }
                     
                     if (LoggedIn())
@@ -627,12 +630,15 @@ public partial class UI : MonoBehaviour
                         StartCoroutine(CheckFriendsWithServer(false));
                         GoInto(Menu.GuildFriends);
                     }
+                    if (input.Button("Wish Council")) GoInto(Menu.GuildWishCouncil);
+                    if (input.Button("Guild News")) GoInto(Menu.GuildNews);
                     
                     GUI.enabled = true;
 
                     GUILayout.EndVertical();
 
                     if (input.Button("Your High Scores")) GoInto(Menu.HighScores);
+                    if (input.Button("Guild High Scores")) GoInto(Menu.GuildHighScores);
 
                     GUILayout.Space(6);
 
@@ -717,7 +723,7 @@ public partial class UI : MonoBehaviour
 
                     if (input.Button("High Scores"))
                     {
-                        if (guildHighScores == null) StartCoroutine(RefreshGuildFriendHighScores());
+                        if (guildFriendHighScores == null) StartCoroutine(RefreshGuildFriendHighScores());
                         GoInto(Menu.GuildFriendHighScores);
                     }
 
@@ -1701,7 +1707,7 @@ public partial class UI : MonoBehaviour
             preferredClassIndex = classPopup.Select() - 1;
             if (oldClassIndex != preferredClassIndex)
             {
-                preferredClass = null;
+                preferredClass = CharacterClass.all[preferredClassIndex];
                 alignmentPopup = null;
                 preferredAlignmentIndex = 0;
                 preferredAlignment = preferredClass.alignments[preferredAlignmentIndex];

@@ -31,7 +31,7 @@ public class CreatureTests {
 		var rat = Spawn(Dungeon.instance, "rat", hall, hall.xMin + 2, -2);
 		rat.control = new Vector2(-1, 0);
 		var player = Player.creature;
-		player.control = new Vector2(-1, 0);
+		Engine.SetAxis("Horizontal", -1); // the player's stick
 		for (int i = 0; i < 100; i++) Engine.Frame(); // the dungeon steps every creature each frame
 		var x = rat.transform.position.x;
 		Assert.InRange(x - rat.monsterType.xSize / 2, hall.xMin, hall.xMin + 0.15f);

@@ -34,7 +34,7 @@ public class MultiTests {
 		var shield = new GameObject("Shield").AddComponent<Item>();
 		Player.creature.equipmentSlots = new[] { sword, null };
 		Network.InitializeServer(32, 25000, false);
-		UI.instance.OnServerInitialized(); // the engine's message on a started server
+		Engine.RunUntilIdle(); // the server's start reaches the UI, which makes the player's PlayerInfo
 		var me = PlayerInfo.all[0];
 		var bob = new GameObject("Bob").AddComponent<PlayerInfo>();
 		bob.playerName = "Bob";

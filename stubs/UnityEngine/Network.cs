@@ -27,6 +27,7 @@ namespace UnityEngine {
 			if (listenPort < 1 || listenPort > 65535)
 				return NetworkConnectionError.IncorrectParameters;
 			isServer = true;
+			Announce("OnServerInitialized");
 			return NetworkConnectionError.NoError;
 		}
 
@@ -34,7 +35,16 @@ namespace UnityEngine {
 			if (hostData == null || hostData.ip == null || hostData.ip.Length == 0 || string.IsNullOrEmpty(hostData.ip[0]))
 				return NetworkConnectionError.EmptyConnectTarget;
 			isClient = true;
+			Announce("OnConnectedToServer");
 			return NetworkConnectionError.NoError;
+		}
+
+		// Unity's network messages reach every live script on a later frame.
+		static void Announce(string message) {
+			Engine.Schedule(() => {
+				foreach (var c in new System.Collections.Generic.List<MonoBehaviour>(Engine.LiveObjects<MonoBehaviour>()))
+					Engine.Send(c, message);
+			});
 		}
 
 		public static void Disconnect() {
