@@ -809,7 +809,7 @@ public partial class UI : MonoBehaviour
 
         if (!string.IsNullOrEmpty(www.error) || !www.text.StartsWith("ok"))
         {
-            DoQuickMessage("Invite: " + AnswerError(www), 20);
+            DoQuickMessage("Invite: " + allipaca.Answer(www), 20);
             yield break;
         }
 
@@ -834,7 +834,7 @@ public partial class UI : MonoBehaviour
         int port;
         if (s.Length < 3 || s[0] != "ok" || !int.TryParse(s[2], out port))
         {
-            networkError = AnswerError(www);
+            networkError = allipaca.Answer(www);
             yield break;
         }
 
@@ -847,12 +847,6 @@ public partial class UI : MonoBehaviour
         hostData.port = serverPort;
         var error = Network.Connect(hostData);
         if (error != NetworkConnectionError.NoError) networkError = "Network: " + error;
-    }
-
-    // The site's refusal text, else the transfer error.
-    static string AnswerError(WWW www)
-    {
-        return string.IsNullOrEmpty(www.text) ? www.error : www.text.Trim();
     }
 
     void StopNetwork()

@@ -11,7 +11,7 @@ namespace UnityEngine {
 		public AnimationState this[string name] {
 			get {
 				if (!states.TryGetValue(name, out var s)) {
-					s = new AnimationState { name = name };
+					s = new AnimationState();
 					states[name] = s;
 				}
 				return s;
@@ -24,17 +24,12 @@ namespace UnityEngine {
 				s.time = 0f;
 				if (stopOthers) {
 					foreach (var o in states.Values) {
-						if (o != s) {
-							o.enabled = false;
-							o.weight = 0f;
+						if (o != s)
 							o.time = 0f;
-						}
 					}
 				}
 			}
 			playing = name;
-			s.enabled = true;
-			s.weight = 1f;
 		}
 
 		public void CrossFade(string animation) {
@@ -51,19 +46,6 @@ namespace UnityEngine {
 				return false;
 			Begin(name, true);
 			return true;
-		}
-
-		public bool Play(string animation) {
-			Begin(animation, true);
-			return true;
-		}
-
-		public void Stop() {
-			playing = null;
-			foreach (var s in states.Values) {
-				s.enabled = false;
-				s.time = 0f;
-			}
 		}
 
 		public bool IsPlaying(string name) => playing != null && playing == name;

@@ -2,12 +2,9 @@
 
 namespace UnityEngine {
 	public class AnimationState {
-		public string name;
 		public float speed = 1f;
 		public float time;
 		public float length = 1f;
-		public bool enabled;
-		public float weight;
 
 		public float normalizedTime {
 			get { return length > 0f ? time / length : 0f; }

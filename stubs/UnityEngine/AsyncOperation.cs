@@ -5,7 +5,6 @@ namespace UnityEngine {
 		internal bool done;
 
 		public bool isDone => done;
-		public float progress => done ? 1f : 0f;
 
 		public int priority { get; set; }
 	}

@@ -6,10 +6,6 @@ namespace UnityEngine {
 
 		public bool enabled {
 			get { return _enabled; }
-			set {
-				_enabled = value;
-				Engine.Refresh(this);
-			}
 		}
 	}
 }

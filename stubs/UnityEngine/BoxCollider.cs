@@ -5,6 +5,6 @@ namespace UnityEngine {
 		public Vector3 center;
 		public Vector3 size = Vector3.one;
 
-		public override Bounds bounds => new Bounds(transform.position + center, size);
+		public Bounds bounds => new Bounds(transform.position + center, size);
 	}
 }

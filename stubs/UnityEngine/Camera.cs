@@ -4,15 +4,13 @@ namespace UnityEngine {
 	public enum RenderingPath {
 		UsePlayerSettings = -1,
 		VertexLit = 0,
-		Forward = 1,
-		DeferredLighting = 2
+		Forward = 1
 	}
 
 	public class Camera : Behaviour {
 		static Camera _main;
 
 		public RenderingPath renderingPath = RenderingPath.UsePlayerSettings;
-		public Color backgroundColor = new Color(0.19f, 0.3f, 0.47f, 0f);
 
 		public RenderingPath actualRenderingPath => renderingPath == RenderingPath.UsePlayerSettings ? RenderingPath.Forward : renderingPath;
 

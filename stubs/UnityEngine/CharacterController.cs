@@ -15,9 +15,6 @@ namespace UnityEngine {
 		public float radius = 0.5f;
 		public float height = 2f;
 		public Vector3 center;
-		public bool isGrounded { get; private set; }
-
-		public override Bounds bounds => new Bounds(transform.position + center, Extents() * 2f);
 
 		Vector3 Extents() {
 			return new Vector3(radius, height * 0.5f, radius);
@@ -84,13 +81,8 @@ namespace UnityEngine {
 					continue;
 				flags |= axis != 1 ? CollisionFlags.Sides : d < 0f ? CollisionFlags.Below : CollisionFlags.Above;
 				var normal = Set(Vector3.zero, axis, d > 0f ? -1f : 1f);
-				var contact = Set(transform.position + center, axis, stop + (d > 0f ? Get(ext, axis) : -Get(ext, axis)));
-				hits.Add(new ControllerColliderHit {
-					controller = this, collider = hitBox, gameObject = hitBox.go, point = contact, normal = normal,
-					moveDirection = motion.normalized, moveLength = motion.magnitude
-				});
+				hits.Add(new ControllerColliderHit { normal = normal });
 			}
-			isGrounded = (flags & CollisionFlags.Below) != 0;
 			foreach (var h in hits) {
 				foreach (var c in go.components.ToArray()) {
 					if (c is MonoBehaviour && !c.destroyed)

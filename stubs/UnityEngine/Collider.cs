@@ -3,7 +3,5 @@
 namespace UnityEngine {
 	public class Collider : Component {
 		public bool enabled = true;
-
-		public virtual Bounds bounds => new Bounds(transform.position, Vector3.zero);
 	}
 }

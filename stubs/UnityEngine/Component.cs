@@ -17,14 +17,5 @@ namespace UnityEngine {
 					go.name = value;
 			}
 		}
-
-		public T GetComponent<T>() where T : class {
-			return go == null ? null : go.GetComponent<T>();
-		}
-
-		public void SendMessage(string methodName) {
-			if (go != null)
-				go.SendMessage(methodName);
-		}
 	}
 }

@@ -2,12 +2,6 @@
 
 namespace UnityEngine {
 	public class ControllerColliderHit {
-		public CharacterController controller;
-		public Collider collider;
-		public GameObject gameObject;
-		public Vector3 point;
 		public Vector3 normal;
-		public Vector3 moveDirection;
-		public float moveLength;
 	}
 }

@@ -7,10 +7,6 @@ namespace UnityEngine {
 			Engine.Write(message == null ? "Null" : message.ToString(), false);
 		}
 
-		public static void LogWarning(object message) {
-			Engine.Write("Warning: " + (message == null ? "Null" : message.ToString()), false);
-		}
-
 		public static void LogError(object message) {
 			Engine.Write("Error: " + (message == null ? "Null" : message.ToString()), false);
 		}

@@ -3,22 +3,11 @@
 namespace UnityEngine {
 	public enum EventType {
 		MouseDown = 0,
-		MouseUp = 1,
-		MouseMove = 2,
-		MouseDrag = 3,
 		KeyDown = 4,
 		KeyUp = 5,
 		ScrollWheel = 6,
 		Repaint = 7,
-		Layout = 8,
-		DragUpdated = 9,
-		DragPerform = 10,
-		Ignore = 11,
-		Used = 12,
-		ValidateCommand = 13,
-		ExecuteCommand = 14,
-		DragExited = 15,
-		ContextClick = 16
+		Used = 12
 	}
 
 	public class Event {
@@ -26,7 +15,6 @@ namespace UnityEngine {
 
 		public EventType type;
 		public KeyCode keyCode;
-		public char character;
 		internal string click;
 		internal int typeIndex;
 		internal string typeText;

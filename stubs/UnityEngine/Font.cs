@@ -2,8 +2,6 @@
 
 namespace UnityEngine {
 	public class Font : Object {
-		public Font() { }
-
 		public Font(string name) {
 			this.name = name;
 		}

@@ -8,20 +8,14 @@ namespace UnityEngine {
 		static Event pass;
 		static bool repaint, clickUsed;
 		static int fieldCount;
-		static string focused = "", nextName = "";
 
 		public static Color color = Color.white;
-		public static Color backgroundColor = Color.white;
-		public static Color contentColor = Color.white;
 		public static bool enabled = true;
-		public static int depth;
 		public static GUISkin skin = new GUISkin();
 
 		internal static void Reset() {
 			lines.Clear();
 			pass = null;
-			focused = "";
-			nextName = "";
 			skin = new GUISkin();
 			BeginCall();
 		}
@@ -42,9 +36,6 @@ namespace UnityEngine {
 		internal static void BeginCall() {
 			enabled = true;
 			color = Color.white;
-			backgroundColor = Color.white;
-			contentColor = Color.white;
-			depth = 0;
 		}
 
 		static string Off => enabled ? "" : " (off)";
@@ -137,32 +128,10 @@ namespace UnityEngine {
 		}
 
 		public static bool Button(Rect position, Texture image) => DoButton(TexName(image));
-		public static bool Button(Rect position, string text) => DoButton(text);
 		public static bool Button(Rect position, string text, GUIStyle style) => DoButton(text);
-
-		public static void Label(Rect position, string text) {
-			DoLabel(text);
-		}
 
 		public static void Label(Rect position, string text, GUIStyle style) {
 			DoLabel(text);
 		}
-
-		public static void Box(Rect position, string text) {
-			DoLabel(text);
-		}
-
-		public static void BeginGroup(Rect position) { }
-		public static void EndGroup() { }
-
-		public static void SetNextControlName(string name) {
-			nextName = name ?? "";
-		}
-
-		public static void FocusControl(string name) {
-			focused = name ?? "";
-		}
-
-		public static string GetNameOfFocusedControl() => focused;
 	}
 }

@@ -5,14 +5,8 @@ namespace UnityEngine {
 		public string text = "";
 		public Texture image;
 
-		public GUIContent() { }
-
 		public GUIContent(string text) {
 			this.text = text;
-		}
-
-		public GUIContent(Texture image) {
-			this.image = image;
 		}
 
 		public GUIContent(string text, Texture image) {

@@ -15,23 +15,14 @@ namespace UnityEngine {
 		public static bool Button(Texture image, GUIStyle style, params GUILayoutOption[] options) => GUI.DoButton(GUI.TexName(image));
 		public static bool Button(GUIContent content, GUIStyle style, params GUILayoutOption[] options) => GUI.DoButton(GUI.ContentText(content));
 		public static bool Toggle(bool value, string text, params GUILayoutOption[] options) => GUI.DoToggle(value, text);
-		public static bool Toggle(bool value, GUIContent content, params GUILayoutOption[] options) => GUI.DoToggle(value, GUI.ContentText(content));
 		public static bool Toggle(bool value, string text, GUIStyle style, params GUILayoutOption[] options) => GUI.DoToggle(value, text);
-		public static bool Toggle(bool value, GUIContent content, GUIStyle style, params GUILayoutOption[] options) => GUI.DoToggle(value, GUI.ContentText(content));
 		public static string TextField(string text, params GUILayoutOption[] options) => GUI.DoField(text, -1, false);
-		public static string TextField(string text, int maxLength, params GUILayoutOption[] options) => GUI.DoField(text, maxLength, false);
 		public static string TextField(string text, GUIStyle style, params GUILayoutOption[] options) => GUI.DoField(text, -1, false);
-		public static string TextField(string text, int maxLength, GUIStyle style, params GUILayoutOption[] options) => GUI.DoField(text, maxLength, false);
 		public static string PasswordField(string password, char maskChar, params GUILayoutOption[] options) => GUI.DoField(password, -1, true);
-		public static string PasswordField(string password, char maskChar, int maxLength, params GUILayoutOption[] options) => GUI.DoField(password, maxLength, true);
-		public static string PasswordField(string password, char maskChar, GUIStyle style, params GUILayoutOption[] options) => GUI.DoField(password, -1, true);
-		public static string PasswordField(string password, char maskChar, int maxLength, GUIStyle style, params GUILayoutOption[] options) => GUI.DoField(password, maxLength, true);
 		public static float HorizontalSlider(float value, float leftValue, float rightValue, params GUILayoutOption[] options) => GUI.DoSlider(value, leftValue, rightValue);
-		public static float HorizontalSlider(float value, float leftValue, float rightValue, GUIStyle slider, GUIStyle thumb, params GUILayoutOption[] options) => GUI.DoSlider(value, leftValue, rightValue);
 		public static void Space(float pixels) { }
 		public static void FlexibleSpace() { }
 		public static void BeginHorizontal(params GUILayoutOption[] options) { }
-		public static void BeginHorizontal(GUIStyle style, params GUILayoutOption[] options) { }
 		public static void EndHorizontal() { }
 		public static void BeginVertical(params GUILayoutOption[] options) { }
 		public static void BeginVertical(GUIStyle style, params GUILayoutOption[] options) { }
@@ -42,9 +33,6 @@ namespace UnityEngine {
 		public static void EndScrollView() { }
 		public static GUILayoutOption Width(float width) => new GUILayoutOption(GUILayoutOption.Type.Width, width);
 		public static GUILayoutOption Height(float height) => new GUILayoutOption(GUILayoutOption.Type.Height, height);
-		public static GUILayoutOption MinWidth(float minWidth) => new GUILayoutOption(GUILayoutOption.Type.MinWidth, minWidth);
-		public static GUILayoutOption MaxWidth(float maxWidth) => new GUILayoutOption(GUILayoutOption.Type.MaxWidth, maxWidth);
 		public static GUILayoutOption ExpandWidth(bool expand) => new GUILayoutOption(GUILayoutOption.Type.ExpandWidth, expand);
-		public static GUILayoutOption ExpandHeight(bool expand) => new GUILayoutOption(GUILayoutOption.Type.ExpandHeight, expand);
 	}
 }

@@ -5,10 +5,7 @@ namespace UnityEngine {
 		internal enum Type {
 			Width,
 			Height,
-			MinWidth,
-			MaxWidth,
-			ExpandWidth,
-			ExpandHeight
+			ExpandWidth
 		}
 
 		internal readonly Type type;

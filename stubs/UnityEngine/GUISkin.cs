@@ -10,12 +10,10 @@ namespace UnityEngine {
 		public GUIStyle GetStyle(string styleName) {
 			styleName = styleName ?? "";
 			if (!styles.TryGetValue(styleName, out var s)) {
-				s = new GUIStyle { name = styleName };
+				s = new GUIStyle();
 				styles[styleName] = s;
 			}
 			return s;
 		}
-
-		public GUIStyle FindStyle(string styleName) => GetStyle(styleName);
 	}
 }

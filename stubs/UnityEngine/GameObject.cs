@@ -9,8 +9,6 @@ namespace UnityEngine {
 		bool active = true;
 		Transform _transform;
 
-		public GameObject() : this("New Game Object") { }
-
 		public GameObject(string name) {
 			this.name = name;
 			Engine.objects.Add(this);
@@ -34,23 +32,6 @@ namespace UnityEngine {
 			var c = (T)Activator.CreateInstance(typeof(T), true);
 			Engine.Attach(this, c);
 			return c;
-		}
-
-		public T GetComponent<T>() where T : class {
-			foreach (var c in components) {
-				if (!c.destroyed && c is T t)
-					return t;
-			}
-			return null;
-		}
-
-		public T[] GetComponents<T>() where T : class {
-			var list = new List<T>();
-			foreach (var c in components) {
-				if (!c.destroyed && c is T t)
-					list.Add(t);
-			}
-			return list.ToArray();
 		}
 
 		public void SetActive(bool value) {

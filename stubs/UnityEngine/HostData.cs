@@ -5,11 +5,8 @@ namespace UnityEngine {
 		public bool useNat;
 		public string gameType;
 		public string gameName;
-		public int connectedPlayers;
-		public int playerLimit;
 		public string[] ip;
 		public int port;
-		public bool passwordProtected;
 		public string comment;
 		public string guid;
 	}

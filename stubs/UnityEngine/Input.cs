@@ -19,8 +19,5 @@ namespace UnityEngine {
 		public static bool GetKeyDown(KeyCode key) => down.Contains(key);
 		public static bool GetKeyUp(KeyCode key) => up.Contains(key);
 		public static float GetAxisRaw(string axisName) => axisName != null && axes.TryGetValue(axisName, out var v) ? v : 0f;
-		public static float GetAxis(string axisName) => GetAxisRaw(axisName);
-		public static bool anyKeyDown => down.Count > 0;
-		public static string inputString => "";
 	}
 }

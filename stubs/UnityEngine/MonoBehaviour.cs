@@ -36,9 +36,5 @@ namespace UnityEngine {
 		public void StopCoroutine(string methodName) {
 			Coroutine.Stop(this, methodName);
 		}
-
-		public void StopAllCoroutines() {
-			Coroutine.Stop(this, null);
-		}
 	}
 }

@@ -100,21 +100,10 @@ namespace UnityEngine {
 			Prefs[key] = value;
 		}
 
-		public static float GetFloat(string key) => GetFloat(key, 0f);
 		public static float GetFloat(string key, float defaultValue) => Prefs.TryGetValue(key, out var v) && v is float f ? f : defaultValue;
 
 		public static void SetFloat(string key, float value) {
 			Prefs[key] = value;
-		}
-
-		public static bool HasKey(string key) => Prefs.ContainsKey(key);
-
-		public static void DeleteKey(string key) {
-			Prefs.Remove(key);
-		}
-
-		public static void DeleteAll() {
-			Prefs.Clear();
 		}
 	}
 }

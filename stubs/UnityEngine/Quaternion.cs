@@ -54,43 +54,12 @@ namespace UnityEngine {
 			return new Quaternion((float)qx, (float)qy, (float)qz, (float)qw);
 		}
 
-		public Vector3 eulerAngles {
-			get {
-				double m12 = 2.0 * (y * z - w * x);
-				double ex, ey, ez;
-				if (Math.Abs(m12) < 0.999999) {
-					ex = Math.Asin(-m12);
-					ey = Math.Atan2(2.0 * (x * z + w * y), 1.0 - 2.0 * (x * x + y * y));
-					ez = Math.Atan2(2.0 * (x * y + w * z), 1.0 - 2.0 * (x * x + z * z));
-				}
-				else {
-					ex = m12 < 0 ? Math.PI / 2 : -Math.PI / 2;
-					ey = Math.Atan2(-2.0 * (x * z - w * y), 1.0 - 2.0 * (y * y + z * z));
-					ez = 0;
-				}
-				return new Vector3(Deg(ex), Deg(ey), Deg(ez));
-			}
-		}
-
-		static float Deg(double rad) {
-			double d = rad * 180.0 / Math.PI % 360.0;
-			if (d < 0)
-				d += 360.0;
-			return d >= 359.9999 ? 0f : (float)d;
-		}
-
 		public static Quaternion operator *(Quaternion a, Quaternion b) {
 			return new Quaternion(
 				a.w * b.x + a.x * b.w + a.y * b.z - a.z * b.y,
 				a.w * b.y + a.y * b.w + a.z * b.x - a.x * b.z,
 				a.w * b.z + a.z * b.w + a.x * b.y - a.y * b.x,
 				a.w * b.w - a.x * b.x - a.y * b.y - a.z * b.z);
-		}
-
-		public static Vector3 operator *(Quaternion q, Vector3 v) {
-			var u = new Vector3(q.x, q.y, q.z);
-			var t = Vector3.Cross(u, v) * 2f;
-			return v + t * q.w + Vector3.Cross(u, t);
 		}
 
 		public static float Dot(Quaternion a, Quaternion b) => a.x * b.x + a.y * b.y + a.z * b.z + a.w * b.w;

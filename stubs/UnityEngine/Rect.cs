@@ -13,24 +13,18 @@ namespace UnityEngine {
 
 		public float xMin {
 			get { return x; }
-			set { width += x - value; x = value; }
 		}
 
 		public float yMin {
 			get { return y; }
-			set { height += y - value; y = value; }
 		}
 
 		public float xMax {
 			get { return x + width; }
-			set { width = value - x; }
 		}
 
 		public float yMax {
 			get { return y + height; }
-			set { height = value - y; }
 		}
-
-		public bool Contains(Vector2 point) => point.x >= xMin && point.x < xMax && point.y >= yMin && point.y < yMax;
 	}
 }

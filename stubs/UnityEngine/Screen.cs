@@ -11,7 +11,6 @@ namespace UnityEngine {
 		public static int height = 720;
 		public static bool fullScreen;
 		public static int sleepTimeout = SleepTimeout.SystemSetting;
-		public static float dpi = 96f;
 		public static Resolution currentResolution = Res(1280, 720);
 
 		static Resolution Res(int w, int h) => new Resolution { width = w, height = h, refreshRate = 60 };
@@ -29,7 +28,6 @@ namespace UnityEngine {
 			height = 720;
 			fullScreen = false;
 			sleepTimeout = SleepTimeout.SystemSetting;
-			dpi = 96f;
 			currentResolution = Res(1280, 720);
 		}
 	}

@@ -1,7 +1,6 @@
 // Stand-in for the Unity engine (UnityEngine), written for this project: not Unity's code.
 using System;
 using System.IO;
-using System.Runtime.InteropServices;
 using System.Security.Cryptography;
 using System.Text;
 
@@ -24,8 +23,5 @@ namespace UnityEngine {
 				return id;
 			}
 		}
-
-		public static string deviceModel => "PC";
-		public static string operatingSystem => RuntimeInformation.OSDescription;
 	}
 }

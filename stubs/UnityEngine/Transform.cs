@@ -6,11 +6,6 @@ namespace UnityEngine {
 
 		public Vector3 position { get; set; }
 
-		public Vector3 localPosition {
-			get { return position; }
-			set { position = value; }
-		}
-
 		public Quaternion localRotation { get; set; } = Quaternion.identity;
 
 		public Transform parent {

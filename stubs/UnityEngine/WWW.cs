@@ -63,7 +63,6 @@ namespace UnityEngine {
 		public bool isDone => done;
 		public float progress => done ? 1f : 0f;
 		public string error => done ? _error : null;
-		public byte[] bytes => done ? _bytes : new byte[0];
 
 		public string text {
 			get {
@@ -92,7 +91,5 @@ namespace UnityEngine {
 			disposed = true;
 			cancel.Cancel();
 		}
-
-		public static string EscapeURL(string s) => WebUtility.UrlEncode(s);
 	}
 }

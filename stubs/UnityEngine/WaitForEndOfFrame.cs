@@ -1,6 +1,0 @@
-// Stand-in for the Unity engine (UnityEngine), written for this project: not Unity's code.
-
-namespace UnityEngine {
-	public sealed class WaitForEndOfFrame : YieldInstruction {
-	}
-}
