@@ -7,7 +7,7 @@ using Xunit;
 public class CreatureTests {
 	static Dungeon Build() {
 		Engine.Reset();
-		PlayerPrefs.path = Path.Combine(Path.GetTempPath(), "prefs-" + Guid.NewGuid().ToString("N") + ".txt");
+		PlayerPrefs.path = TestGame.NewPrefsFile();
 		var d = new GameObject("Dungeon").AddComponent<Dungeon>();
 		d.BuildLevel(7);
 		return d;

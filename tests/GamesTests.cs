@@ -4,14 +4,6 @@ using UnityEngine;
 using Xunit;
 
 public class GamesTests {
-	static string Start() {
-		var dir = Path.Combine(Path.GetTempPath(), "games-" + Guid.NewGuid().ToString("N"));
-		Directory.CreateDirectory(dir);
-		TestGame.Start(Path.Combine(dir, "prefs.txt"));
-		TestGame.Click("Back");
-		return dir;
-	}
-
 	static string[] SaveAndQuit() {
 		Engine.PressKey(KeyCode.Escape);
 		Engine.RunUntilIdle();
@@ -20,7 +12,7 @@ public class GamesTests {
 
 	[Fact]
 	public void SaveThenListThenLoad() {
-		Start();
+		TestGame.Start();
 		TestGame.Click("Play");
 		Assert.Equal(UIMode.None, UI.mode);
 		var pos = Player.creature.transform.position + new Vector3(1.5f, 0, 0);
@@ -35,7 +27,7 @@ public class GamesTests {
 
 	[Fact]
 	public void FourthGameAsksToDeleteOne() {
-		Start();
+		TestGame.Start();
 		for(int i = 0; i < 3; i++) {
 			TestGame.Click(i == 0 ? "Play" : "New Game");
 			SaveAndQuit();
@@ -53,7 +45,6 @@ public class GamesTests {
 		Directory.CreateDirectory(dir);
 		File.WriteAllText(Path.Combine(dir, "old.txt"), "version=215\nname=Old Hero\nseed=7\n");
 		TestGame.Start(Path.Combine(Path.GetDirectoryName(dir), "prefs.txt"));
-		TestGame.Click("Back");
 		Assert.Contains("Version Error", TestGame.Click("Continue Old Hero"));
 		Assert.Contains("[Play]", TestGame.Click("Delete Old Hero"));
 		Assert.Empty(Dungeon.SavedGames());

@@ -56,7 +56,7 @@ public class GuildTests {
 	// Logged in by the test's own set-up: a held key, and a recording site that accepts.
 	[Fact]
 	public void NickFriendAndAvatarRequestsOnceLoggedIn() {
-		var prefs = Path.Combine(Path.GetTempPath(), "prefs-" + Guid.NewGuid().ToString("N") + ".txt");
+		var prefs = TestGame.NewPrefsFile();
 		Engine.Reset();
 		PlayerPrefs.path = prefs;
 		PlayerPrefs.SetString("guildKey", "KEY1");
@@ -68,7 +68,7 @@ public class GuildTests {
 		var port = ((IPEndPoint)l.LocalEndpoint).Port;
 		l.Stop();
 		var http = new HttpListener();
-		http.Prefixes.Add("http://+:" + port + "/");
+		http.Prefixes.Add("http://+:" + port + "/"); // any host: requests come in proxy form
 		http.Start();
 		Task.Run(() => {
 			while(http.IsListening) {

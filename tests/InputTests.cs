@@ -5,10 +5,6 @@ using Xunit;
 
 public class InputTests {
 	
-	static string NewPrefs() {
-		return Path.Combine(Path.GetTempPath(), "prefs-" + Guid.NewGuid().ToString("N") + ".txt");
-	}
-
 	[Fact]
 	public void KeyLabels() {
 		Engine.Reset();
@@ -42,7 +38,7 @@ public class InputTests {
 	[Fact]
 	public void BindingsRoundTripThroughPrefs() {
 		Engine.Reset();
-		PlayerPrefs.path = NewPrefs();
+		PlayerPrefs.path = TestGame.NewPrefsFile();
 		var c = new GameInputController();
 		c.jump.key = KeyCode.J;
 		c.SaveToPrefs();
@@ -56,7 +52,7 @@ public class InputTests {
 
 	[Fact]
 	public void ControlsRebindsTheChosenKey() {
-		var prefs = NewPrefs();
+		var prefs = TestGame.NewPrefsFile();
 		TestGame.Start(prefs);
 		TestGame.Click("Back");
 		TestGame.Click("Options");

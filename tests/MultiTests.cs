@@ -7,7 +7,7 @@ using Xunit;
 public class MultiTests {
 	static void StartAsMember() {
 		Engine.Reset();
-		PlayerPrefs.path = Path.Combine(Path.GetTempPath(), "prefs-" + Guid.NewGuid().ToString("N") + ".txt");
+		PlayerPrefs.path = TestGame.NewPrefsFile();
 		PlayerPrefs.SetString("guildKey", "test-member");
 		PlayerPrefs.Save();
 		TestGame.Start(PlayerPrefs.path);

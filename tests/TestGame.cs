@@ -8,17 +8,19 @@ public static class TestGame {
 	public static string[] Start(string prefsFile = null, bool mobile = false) {
 		GC.KeepAlive(SiteFixture.shared);
 		Engine.Reset();
-		if(prefsFile == null) {
-			var dir = Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
-			Directory.CreateDirectory(dir);
-			prefsFile = Path.Combine(dir, "prefs.txt");
-		}
-		PlayerPrefs.path = prefsFile;
-		Application.persistentDataPath = Path.GetDirectoryName(prefsFile);
+		PlayerPrefs.path = prefsFile ?? NewPrefsFile();
+		Application.persistentDataPath = Path.GetDirectoryName(PlayerPrefs.path);
 		UI.mobile = mobile;
 		UI.mode = UIMode.None;
 		Scenes.Register();
 		return Engine.RunUntilIdle();
+	}
+
+	// A PlayerPrefs file in a folder of its own (the saved games go beside it).
+	public static string NewPrefsFile() {
+		var dir = Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
+		Directory.CreateDirectory(dir);
+		return Path.Combine(dir, "prefs.txt");
 	}
 
 	public static string[] Click(string text) {

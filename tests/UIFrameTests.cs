@@ -13,7 +13,7 @@ public class UIFrameTests {
 
 	[Fact]
 	public void OptionsSurviveARestart() {
-		var prefs = Path.Combine(Path.GetTempPath(), "prefs-" + Guid.NewGuid().ToString("N") + ".txt");
+		var prefs = TestGame.NewPrefsFile();
 		StartAtMain(prefs);
 		TestGame.Click("Options");
 		TestGame.Click("Sound");
