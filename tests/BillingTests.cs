@@ -27,6 +27,23 @@ public class BillingTests {
 	}
 
 	[Fact]
+	public void AccountCheckOfAPaidProductIsRefusedBySite() {
+		TestGame.Start(mobile: true);
+		IABAndroid.MarkPaidForTest(InAppBilling.fullProduct);
+		InAppBilling.Purchase(InAppBilling.fullProduct);
+		Engine.RunUntilIdle();
+		Assert.True(InAppBilling.Owned(InAppBilling.fullProduct));
+		PlayerPrefs.SetString("guildKey", "old");
+		var receipt = new System.Collections.Hashtable();
+		receipt["signedData"] = "{\"productId\":\"" + InAppBilling.fullProduct + "\",\"purchaseState\":0}";
+		receipt["signature"] = "sig";
+		IABAndroidManager.purchaseSignatureVerifiedEvent(receipt);
+		Engine.RunUntilIdle();
+		Assert.Contains(SiteFixture.shared.log, l => l == "POST /games/MiterenHack/account-android.php 403");
+		Assert.False(UI.instance.LoggedIn());
+	}
+
+	[Fact]
 	public void GeneratedIconsGivesPresentIconsOnly() {
 		TestGame.Start();
 		Assert.Equal("sword", GeneratedIcons.Get("sword").name);
