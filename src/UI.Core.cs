@@ -447,8 +447,13 @@ public partial class UI : MonoBehaviour
     {
         var form = new WWWForm();
         form.AddField("data", saveData);
-        // No real screen here: the screenshot is the last frame's text lines.
-        if (screenshot) form.AddField("screenshot", Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Join("\n", Engine.screen))));
+        if (screenshot)
+        {
+            var shot = Path.Combine(Application.persistentDataPath, "screenshot.png");
+            Application.CaptureScreenshot(shot);
+            yield return null;
+            form.AddField("screenshot", Convert.ToBase64String(File.ReadAllBytes(shot)));
+        }
         form.AddField("quiet", quiet ? "1" : "0");
         pastebin = new WWW(ScriptUrl("pastebin"), form);
         GoInto(Menu.SendGame);

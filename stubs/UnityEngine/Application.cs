@@ -25,7 +25,7 @@ namespace UnityEngine {
 		}
 
 		public static string persistentDataPath {
-			get { return dataPath; }
+			get { return Directory.CreateDirectory(dataPath).FullName; }
 			set { dataPath = value; }
 		}
 
@@ -52,6 +52,11 @@ namespace UnityEngine {
 
 		public static void OpenURL(string url) {
 			Engine.Write("Open URL: " + url, true);
+		}
+
+		// No renderer here: the shot is the screen's text lines.
+		public static void CaptureScreenshot(string filename) {
+			File.WriteAllLines(filename, Engine.screen);
 		}
 	}
 }

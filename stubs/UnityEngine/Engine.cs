@@ -126,10 +126,12 @@ namespace UnityEngine {
 			var sw = Stopwatch.StartNew();
 			Frame();
 			Frame();
-			for (int n = 2; Busy && n < maxFrames && sw.Elapsed.TotalSeconds < 15; n++) {
+			// Until nothing is pending and the screen has settled (a menu may change in its own repaint).
+			for (int n = 2, still = 0; (Busy || still < 1) && n < maxFrames && sw.Elapsed.TotalSeconds < 15; n++) {
 				if (WwwPending)
 					Thread.Sleep(5);
-				Frame();
+				var last = screen;
+				still = System.Linq.Enumerable.SequenceEqual(last, Frame()) ? still + 1 : 0;
 			}
 			return screen;
 		}
