@@ -4,17 +4,10 @@ using UnityEngine;
 using Xunit;
 
 public class UIFrameTests {
-	// Starts on the prefs file and leaves the Guild Login that an unknown server version opens.
-	static string[] StartAtMain(string prefs) {
-		TestGame.Start(prefs);
-		UI.instance.serverVersion = ServerVersion.DevPreview;
-		return TestGame.Click("Back");
-	}
-
 	[Fact]
 	public void OptionsSurviveARestart() {
 		var prefs = TestGame.NewPrefsFile();
-		StartAtMain(prefs);
+		TestGame.Start(prefs);
 		TestGame.Click("Options");
 		TestGame.Click("Sound");
 		Engine.Type(1, "0.5");
@@ -22,7 +15,7 @@ public class UIFrameTests {
 		TestGame.Click("Graphics");
 		Engine.Type(2, "1.2");
 		TestGame.Click("plusIcon");
-		TestGame.Click("Abc");
+		TestGame.Click("Abc (Serif)");
 		TestGame.Click("Back");
 		TestGame.Click("Game");
 		Engine.Type(1, "Bob");
@@ -30,12 +23,12 @@ public class UIFrameTests {
 		TestGame.Click("Back");
 		TestGame.Click("Back");
 
-		StartAtMain(prefs);
+		TestGame.Start(prefs);
 		var ui = UI.instance;
 		Assert.Equal(0.5f, AudioListener.volume);
 		Assert.Equal(1.2f, ui.brightness);
 		Assert.Equal(1.125f, ui.uiScale);
-		Assert.Equal("Sans", ui.skin.font.name);
+		Assert.Equal("Serif", ui.skin.font.name);
 		Assert.Equal("Bob", ui.defaultPlayerName);
 		Assert.Equal(1.5f, ui.gameSpeed);
 		TestGame.Click("Options");
@@ -44,7 +37,7 @@ public class UIFrameTests {
 
 	[Fact]
 	public void BackReturnsLevelByLevel() {
-		StartAtMain(null);
+		TestGame.Start(null);
 		Assert.Contains("[Sound]", TestGame.Click("Options"));
 		Assert.Contains("Volume", TestGame.Click("Sound"));
 		Assert.Contains("[Sound]", TestGame.Click("Back"));

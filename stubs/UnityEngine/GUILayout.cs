@@ -15,7 +15,9 @@ namespace UnityEngine {
 		public static bool Button(Texture image, GUIStyle style, params GUILayoutOption[] options) => GUI.DoButton(GUI.TexName(image));
 		public static bool Button(GUIContent content, GUIStyle style, params GUILayoutOption[] options) => GUI.DoButton(GUI.ContentText(content));
 		public static bool Toggle(bool value, string text, params GUILayoutOption[] options) => GUI.DoToggle(value, text);
-		public static bool Toggle(bool value, string text, GUIStyle style, params GUILayoutOption[] options) => GUI.DoToggle(value, text);
+		// Text drawn in a style's own font shows that font's name, so toggles in several fonts can be told apart.
+		public static bool Toggle(bool value, string text, GUIStyle style, params GUILayoutOption[] options) =>
+			GUI.DoToggle(value, style != null && style.font ? text + " (" + style.font.name + ")" : text);
 		public static string TextField(string text, params GUILayoutOption[] options) => GUI.DoField(text, -1, false);
 		public static string TextField(string text, GUIStyle style, params GUILayoutOption[] options) => GUI.DoField(text, -1, false);
 		public static string PasswordField(string password, char maskChar, params GUILayoutOption[] options) => GUI.DoField(password, -1, true);
