@@ -266,7 +266,8 @@ public class Dungeon : MonoBehaviour {
 	}
 
 	public static void DeleteSavedGame(string id) {
-		File.Delete(SavePath(id));
+		if(File.Exists(SavePath(id))) // a game given up before its first save has no file
+			File.Delete(SavePath(id));
 	}
 
 	public void Save() {
