@@ -14,7 +14,7 @@ public static class Program {
 		UI.mobile = Environment.GetEnvironmentVariable("GAME_MOBILE") == "1";
 		UI.supplier = Environment.GetEnvironmentVariable("GAME_SUPPLIER") ?? string.Empty;
 		Scenes.Register();
-		Print(Engine.RunUntilIdle());
+		Print(Engine.RunUntilIdle(shown: Print));
 		string line;
 		while(!Engine.quitRequested && (line = Console.ReadLine()) != null) {
 			var parts = line.Trim().Split(' ', 2);
@@ -43,7 +43,7 @@ public static class Program {
 			default: Console.WriteLine("unknown command: " + line); continue;
 			}
 			Console.WriteLine("> " + line);
-			Print(Engine.RunUntilIdle());
+			Print(Engine.RunUntilIdle(shown: Print));
 		}
 		PlayerPrefs.Save();
 	}

@@ -2,13 +2,15 @@ using UnityEngine;
 using Xunit;
 
 public class BillingTests {
+
 	[Fact]
 	public void PurchaseIsRefused() {
 		TestGame.Start(mobile: true);
 		TestGame.Click("Options");
+		var shown = new System.Collections.Generic.List<string>();
 		Engine.Click("Buy Full Dungeon");
-		Assert.Contains("Waiting...", Engine.Frame()); // the store answers on a later frame
-		Assert.Contains("Error Purchase Failed", Engine.RunUntilIdle());
+		Assert.Contains("Error Purchase Failed", Engine.RunUntilIdle(shown: s => shown.AddRange(s)));
+		Assert.Contains("Waiting...", shown); // until the store answers, a second later
 		Assert.False(InAppBilling.Owned(InAppBilling.fullProduct));
 	}
 

@@ -1,6 +1,6 @@
 // Stand-in for the Android in-app billing plugin, written for this project: there is no store here,
-// so every purchase fails and a restore finds nothing. Only a test's own call of MarkPaidForTest
-// makes a product's purchase succeed.
+// so every purchase fails and a restore finds nothing, each answered a second later as by a store.
+// Only a test's own call of MarkPaidForTest makes a product's purchase succeed.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -21,11 +21,11 @@ public static class IABAndroid {
 
 	public static void purchaseProduct(string productId) {
 		if(paidForTest.Contains(productId))
-			Engine.Schedule(() => IABAndroidManager.purchaseSucceededEvent?.Invoke(productId, string.Empty));
-		else Engine.Schedule(() => IABAndroidManager.purchaseFailedEvent?.Invoke(productId, string.Empty));
+			Engine.Schedule(() => IABAndroidManager.purchaseSucceededEvent?.Invoke(productId, string.Empty), 1);
+		else Engine.Schedule(() => IABAndroidManager.purchaseFailedEvent?.Invoke(productId, string.Empty), 1);
 	}
 
 	public static void restoreTransactions() {
-		Engine.Schedule(() => IABAndroidManager.transactionRestoreFailedEvent?.Invoke("no purchases to restore"));
+		Engine.Schedule(() => IABAndroidManager.transactionRestoreFailedEvent?.Invoke("no purchases to restore"), 1);
 	}
 }

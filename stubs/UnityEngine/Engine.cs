@@ -27,6 +27,7 @@ namespace UnityEngine {
 		static readonly List<PendingLoad> loads = new List<PendingLoad>();
 		static readonly Dictionary<string, MethodInfo> methods = new Dictionary<string, MethodInfo>();
 		static List<Action> scheduled = new List<Action>();
+		static readonly List<KeyValuePair<float, Action>> later = new List<KeyValuePair<float, Action>>();
 		static List<Event> queued = new List<Event>();
 		static List<KeyCode> pressQueued = new List<KeyCode>();
 		static List<KeyCode> releaseNext = new List<KeyCode>();
@@ -56,6 +57,7 @@ namespace UnityEngine {
 			levels.Clear();
 			loads.Clear();
 			scheduled.Clear();
+			later.Clear();
 			queued.Clear();
 			pressQueued.Clear();
 			releaseNext.Clear();
@@ -81,6 +83,11 @@ namespace UnityEngine {
 
 		public static void Schedule(Action a) {
 			scheduled.Add(a);
+		}
+
+		// After that much game time (a stand-in's slow answer).
+		public static void Schedule(Action a, float seconds) {
+			later.Add(new KeyValuePair<float, Action>(Time.time + seconds, a));
 		}
 
 		public static void Click(string text) {
@@ -122,16 +129,23 @@ namespace UnityEngine {
 
 		public static bool Busy => WwwUnseen || loads.Count > 0 || scheduled.Count > 0;
 
-		public static string[] RunUntilIdle(int maxFrames = 600) {
+		// Runs frames until nothing is pending and the screen has settled (a menu may change in its own
+		// repaint). A screen that stood for ten frames or more before it changed goes to shown, if given.
+		public static string[] RunUntilIdle(int maxFrames = 600, Action<string[]> shown = null) {
 			var sw = Stopwatch.StartNew();
 			Frame();
 			Frame();
-			// Until nothing is pending and the screen has settled (a menu may change in its own repaint).
-			for (int n = 2, still = 0; (Busy || still < 1) && n < maxFrames && sw.Elapsed.TotalSeconds < 15; n++) {
+			for (int n = 2, still = 0; (Busy || later.Count > 0 || still < 1) && n < maxFrames && sw.Elapsed.TotalSeconds < 15; n++) {
 				if (WwwPending)
 					Thread.Sleep(5);
 				var last = screen;
-				still = System.Linq.Enumerable.SequenceEqual(last, Frame()) ? still + 1 : 0;
+				if (System.Linq.Enumerable.SequenceEqual(last, Frame()))
+					still++;
+				else {
+					if (still >= 10 && last.Length > 0)
+						shown?.Invoke(last);
+					still = 0;
+				}
 			}
 			return screen;
 		}
@@ -142,6 +156,12 @@ namespace UnityEngine {
 			inFrame = true;
 			List<WWW> seen = null;
 			try {
+				foreach (var l in later.ToArray()) {
+					if (l.Key <= Time.time) {
+						later.Remove(l);
+						scheduled.Add(l.Value);
+					}
+				}
 				var acts = scheduled;
 				scheduled = new List<Action>();
 				foreach (var a in acts) {
