@@ -26,6 +26,29 @@ public class MultiTests {
 		Assert.Equal(GameMode.Compete, Dungeon.gameMode);
 	}
 
+	[Fact]
+	public void HostAndJoinReportTheNetwork() {
+		StartAsMember();
+		UI.instance.GoInto(Menu.MultiplayerSetup);
+		TestGame.Click("Start");
+		Engine.PressKey(KeyCode.Escape);
+		Engine.RunUntilIdle();
+		TestGame.Click("Networking...");
+		TestGame.Click("Advanced");
+		Assert.Contains("Network: EmptyConnectTarget", TestGame.Click("Join"));
+		Engine.Type(2, "127.0.0.1");
+		TestGame.Click("Join");
+		Assert.True(Network.isClient);
+		Assert.Equal("127.0.0.1", PlayerPrefs.GetString("serverAddr"));
+		Engine.PressKey(KeyCode.Escape);
+		Engine.RunUntilIdle();
+		TestGame.Click("Networking...");
+		TestGame.Click("Advanced");
+		TestGame.Click("Host");
+		Assert.True(Network.isServer && !Network.isClient);
+		Assert.Equal(UIMode.None, UI.mode);
+	}
+
 	// In a game with a server up, Bob offers a shield and the trade menu opens; the player offers what he carries.
 	static (PlayerInfo me, PlayerInfo bob, Item sword, Item shield) StartTrade() {
 		StartAsMember();
