@@ -26,7 +26,15 @@ public static class Program {
 				Engine.Type(int.Parse(a[0]), a.Length > 1 ? a[1] : string.Empty);
 				break;
 			}
-			case "key": Engine.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), arg)); break;
+			case "key": {
+				KeyCode k;
+				if(!Enum.TryParse(arg, true, out k)) {
+					Console.WriteLine("unknown key: " + arg);
+					continue;
+				}
+				Engine.PressKey(k);
+				break;
+			}
 			case "axis": {
 				var a = arg.Split(' ');
 				Engine.SetAxis(a[0], float.Parse(a[1], System.Globalization.CultureInfo.InvariantCulture));
