@@ -56,9 +56,8 @@ public Attack attack;
 public Item attackItem, attackLauncher;
 public float attackTimeRemaining, attackTimePoint;
 public string currentAttackAnim = "";
-// Game time this creature has used (UseTime), and what killed it.
+// Game time this creature has used (UseTime).
 public float timeUsed;
-public string causeOfDeath = "";
 public CreatureLogger logger;
 
 public bool IsPlayer() {
@@ -205,10 +204,7 @@ public void LoseHP(int amount, string cause) {
     hp -= amount;
     Log("Loses " + amount + " HP: " + cause);
     if (IsPlayer()) Player.Interrupt();
-    if (hp <= 0) {
-        causeOfDeath = cause;
-        attacking = false;
-    }
+    if (hp <= 0) attacking = false;
 }
 
 // The body of a dead creature comes to rest on its room's floor.

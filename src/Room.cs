@@ -9,7 +9,6 @@ public class Room : MonoBehaviour {
 	public float xMin, xMax, floorY, ceilingY = 4, zMin = Creature.minCreatureZ, zMax = Creature.maxCreatureZ;
 	public bool isPassage;
 	public int section;
-	public bool visited, playerInside;
 	// Ladders and the like: x from xMin to xMax, y from yMin (the bottom) to yMax.
 	public Rect[] climbZones = new Rect[0];
 	public List<SpecialWall> specialWalls = new List<SpecialWall>();
@@ -23,13 +22,10 @@ public class Room : MonoBehaviour {
 	}
 
 	public virtual void PlayerEnter() {
-		visited = true;
-		playerInside = true;
 		Player.creature.Log("Enter " + name);
 	}
 
 	public virtual void PlayerExit() {
-		playerInside = false;
 		Player.creature.Log("Exit " + name);
 	}
 

@@ -6,12 +6,10 @@ using UnityEngine;
 [System.Serializable]
 public class SpecialWall : MonoBehaviour {
 	public float xMin, xMax;
-	public int timesTriggered;
 
 	public virtual void OnMonsterMoving(Creature c) {
 		if (c.specialWallTriggerState >= 0)
 			return;
 		c.specialWallTriggerState = 0;
-		timesTriggered++;
 	}
 }

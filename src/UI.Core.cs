@@ -161,8 +161,6 @@ public partial class UI : MonoBehaviour
         }
 
         AudioListener.volume = volume;
-        if (qualityChoice >= 0) QualitySettings.SetQualityLevel(qualityChoice);
-        QualitySettings.vSyncCount = vsyncChoice ? 1 : 0;
         Application.targetFrameRate = showFps ? 500 : 60;
         Resolution[] res = Screen.resolutions;
         if (res.Length <= 1) res = forcedResolutions;
@@ -341,8 +339,6 @@ public partial class UI : MonoBehaviour
         if (qualityChoice >= 0 && QualitySettings.GetQualityLevel() != qualityChoice) QualitySettings.SetQualityLevel(qualityChoice);
         QualitySettings.vSyncCount = vsyncChoice ? 1 : 0;
         QualitySettings.antiAliasing = antiAliasingChoice ? 4 : 0;
-        screenWidth = Screen.width / uiScale;
-        screenHeight = Screen.height / uiScale;
     }
 
     void SkipTutorial(string id)

@@ -127,7 +127,7 @@ namespace UnityEngine {
 			}
 		}
 
-		public static bool Busy => WwwUnseen || loads.Count > 0 || scheduled.Count > 0;
+		static bool Busy => WwwUnseen || loads.Count > 0 || scheduled.Count > 0 || later.Count > 0;
 
 		// Runs frames until nothing is pending and the screen has settled (a menu may change in its own
 		// repaint). A screen that stood for ten frames or more before it changed goes to shown, if given.
@@ -135,7 +135,7 @@ namespace UnityEngine {
 			var sw = Stopwatch.StartNew();
 			Frame();
 			Frame();
-			for (int n = 2, still = 0; (Busy || later.Count > 0 || still < 1) && n < maxFrames && sw.Elapsed.TotalSeconds < 15; n++) {
+			for (int n = 2, still = 0; (Busy || still < 1) && n < maxFrames && sw.Elapsed.TotalSeconds < 15; n++) {
 				if (WwwPending)
 					Thread.Sleep(5);
 				var last = screen;
