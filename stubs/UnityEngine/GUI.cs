@@ -96,7 +96,7 @@ namespace UnityEngine {
 			return Clicked(text) ? !value : value;
 		}
 
-		internal static string DoField(string value, int maxLength, bool password) {
+		internal static string DoField(string value, bool password) {
 			value = value ?? "";
 			if (pass == null)
 				return value;
@@ -105,12 +105,8 @@ namespace UnityEngine {
 				lines.Add("field " + n + ": " + (password ? new string('*', value.Length) : value) + Off);
 				return value;
 			}
-			if (pass.typeIndex == n && pass.typeText != null && enabled) {
-				var t = pass.typeText;
-				if (maxLength > 0 && t.Length > maxLength)
-					t = t.Substring(0, maxLength);
-				return t;
-			}
+			if (pass.typeIndex == n && pass.typeText != null && enabled)
+				return pass.typeText;
 			return value;
 		}
 

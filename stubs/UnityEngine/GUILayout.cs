@@ -18,9 +18,9 @@ namespace UnityEngine {
 		// Text drawn in a style's own font shows that font's name, so toggles in several fonts can be told apart.
 		public static bool Toggle(bool value, string text, GUIStyle style, params GUILayoutOption[] options) =>
 			GUI.DoToggle(value, style != null && style.font ? text + " (" + style.font.name + ")" : text);
-		public static string TextField(string text, params GUILayoutOption[] options) => GUI.DoField(text, -1, false);
-		public static string TextField(string text, GUIStyle style, params GUILayoutOption[] options) => GUI.DoField(text, -1, false);
-		public static string PasswordField(string password, char maskChar, params GUILayoutOption[] options) => GUI.DoField(password, -1, true);
+		public static string TextField(string text, params GUILayoutOption[] options) => GUI.DoField(text, false);
+		public static string TextField(string text, GUIStyle style, params GUILayoutOption[] options) => GUI.DoField(text, false);
+		public static string PasswordField(string password, char maskChar, params GUILayoutOption[] options) => GUI.DoField(password, true);
 		public static float HorizontalSlider(float value, float leftValue, float rightValue, params GUILayoutOption[] options) => GUI.DoSlider(value, leftValue, rightValue);
 		public static void Space(float pixels) { }
 		public static void FlexibleSpace() { }
