@@ -23,7 +23,7 @@ public static class Scenes {
 		});
 		new GameObject("Loader").AddComponent<Loader>();
 		new GameObject("InAppBilling").AddComponent<InAppBilling>();
-		Engine.AddComponent<GeneratedIcons>(new GameObject("GeneratedIcons"), g => g.icons = new[] { Placeholder("sword"), Placeholder("potion") });
+		Engine.AddComponent<GeneratedIcons>(new GameObject("GeneratedIcons"), g => g.icons = new[] { Placeholder("dagger"), Placeholder("short bow"), Placeholder("wand of striking") });
 		var desktopOnly = new GameObject("DesktopOnly");
 		desktopOnly.AddComponent<IfMobile>();
 		var notOnDesura = new GameObject("NotOnDesura");

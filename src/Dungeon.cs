@@ -43,14 +43,29 @@ public class Dungeon : MonoBehaviour {
 	public virtual void Update() {
 		if (UI.instance)
 			Player.ReadControl(UI.instance.input);
-		// The dead take their step too: it settles their bodies.
+		// The dead take their step too: it settles their bodies. The game speed (Options) scales it.
+		var deltaT = Time.deltaTime * (UI.instance ? UI.instance.gameSpeed : 1);
 		foreach (var c in creatures.ToArray()) {
-			if (c) c.Proceed(Time.deltaTime);
+			if (c) c.Proceed(deltaT);
 		}
+		StopAtDemoEnd();
 	}
 
-	// A small level: two rooms joined by a passage, the player in the first room and a creature in
-	// the second.
+	// The demo ends at the far end of the last room, the way deeper: a player who is neither in the
+	// Guild nor owns the full dungeon is set back a step, and Miteren asks them to upgrade.
+	void StopAtDemoEnd() {
+		var pc = Player.creature;
+		if (!pc || !UI.instance || rooms.Count == 0 || pc.transform.position.x < rooms[rooms.Count - 1].xMax - 1 ||
+			UI.instance.LoggedIn() || InAppBilling.Owned(InAppBilling.fullProduct))
+			return;
+		pc.transform.position -= new Vector3(0.5f, 0, 0);
+		UI.DoMainMenu();
+		UI.instance.GoBackTo(UI.mobile ? Menu.PayToProceed : !string.IsNullOrEmpty(UI.instance.guildEmail) ?
+			Menu.EnterGuildInfoFromMiterenCreature : Menu.JoinGuildFromMiterenCreature);
+	}
+
+	// A small level: two rooms joined by a passage, the player in the first room, by a ladder, and a
+	// creature in the second.
 	public void BuildLevel(int seed) {
 		foreach (var r in rooms) if (r) Destroy(r.gameObject);
 		foreach (var c in creatures) if (c) Destroy(c.gameObject);
@@ -61,6 +76,7 @@ public class Dungeon : MonoBehaviour {
 		var first = AddRoom("hall", x, x += rnd.Next(8, 13), 4, false);
 		var passage = AddRoom("passage", x, x += rnd.Next(4, 8), 2.5f, true);
 		var second = AddRoom("cave", x, x += rnd.Next(8, 13), 4, false);
+		first.climbZones = new[] { new Rect(first.xMin, first.floorY, 1, first.ceilingY - first.floorY) }; // a ladder at the hall's back wall
 		for (int i = 0; i < rooms.Count; i++)
 			rooms[i].BuildWalls(i > 0 ? rooms[i - 1] : null, i + 1 < rooms.Count ? rooms[i + 1] : null);
 

@@ -169,11 +169,13 @@ public class GameInputAxis : GameInputField {
 
 [Serializable]
 public class GameInputController {
-	public GameInputKey back, select, left, right, up, down, jump, attack, rest, inventory;
+	public GameInputKey back, select, left, right, up, down, jump, attack, rest;
 	public GameInputAxis walk, climb;
 
 	GameInputKey editing;
 	bool editingStarted; // the key being edited was chosen this frame
+	KeyCode taken; // the key that the key editor took, until it is released
+	bool takenReleased;
 
 	// Keyboard/gamepad focus of the menu buttons drawn through Button, counted in the Repaint pass.
 	bool hFocus;
@@ -186,7 +188,7 @@ public class GameInputController {
 	}
 
 	GameInputKey[] Keys() {
-		return new GameInputKey[] { back, select, left, right, up, down, jump, attack, rest, inventory };
+		return new GameInputKey[] { back, select, left, right, up, down, jump, attack, rest };
 	}
 
 	public void ResetToDefaults() {
@@ -199,7 +201,6 @@ public class GameInputController {
 		jump = new GameInputKey(KeyCode.Space, KeyCode.JoystickButton2, "Jump", "Jump over gaps and creatures");
 		attack = new GameInputKey(KeyCode.A, KeyCode.JoystickButton3, "Attack", "Attack what is ahead");
 		rest = new GameInputKey(KeyCode.R, "Rest", "Rest until healed");
-		inventory = new GameInputKey(KeyCode.I, KeyCode.JoystickButton4, "Inventory", "Open the inventory");
 		walk = new GameInputAxis("Horizontal", "Walk", "Stick: walk left and right");
 		climb = new GameInputAxis("Vertical", false, "Climb", "Stick: climb up and down");
 		editing = null;
@@ -217,6 +218,9 @@ public class GameInputController {
 			k.joyAxisUp = !now && k.joyAxisLastFrame;
 			k.joyAxisLastFrame = now;
 		}
+		takenReleased = taken != KeyCode.None && Input.GetKeyUp(taken);
+		if(takenReleased)
+			taken = KeyCode.None;
 		focusCount = focusIndex;
 		focusIndex = 0;
 		if(editing == null && focusCount > 0) {
@@ -314,6 +318,8 @@ public class GameInputController {
 		for(var j = KeyCode.JoystickButton0; j <= KeyCode.JoystickButton19; j++)
 			if(Input.GetKeyDown(j))
 				pressed = j;
+		if(pressed != KeyCode.None)
+			taken = pressed;
 		if(pressed == KeyCode.Escape)
 			editing = null;
 		else if(pressed != KeyCode.None) {
@@ -323,6 +329,10 @@ public class GameInputController {
 				editing.key = pressed;
 			editing = null;
 		}
+	}
+	// The release of a key that the key editor took is not the key's own press (Back, say).
+	public bool TakenKeyReleased() {
+		return takenReleased;
 	}
 	public void ClearEditing() {
 		editing = null;

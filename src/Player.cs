@@ -39,6 +39,7 @@ public static class Player {
 			(input.up.Pressed() ? 1 : 0) - (input.down.Pressed() ? 1 : 0));
 		creature.controlJump |= input.jump.Down();
 		creature.controlAttackNow |= input.attack.Down();
+		creature.controlRest |= input.rest.Down();
 	}
 
 	public static bool IsResting() {

@@ -317,7 +317,7 @@ public partial class UI : MonoBehaviour
 
     bool BackKey()
     {
-        if (!GUI.enabled || Time.frameCount == backOpenFrame || !input.back.UpEvent()) return false;
+        if (!GUI.enabled || Time.frameCount == backOpenFrame || input.TakenKeyReleased() || !input.back.UpEvent()) return false;
         input.back.ClearEvents();
         return true;
     }
@@ -450,10 +450,12 @@ public partial class UI : MonoBehaviour
             yield return null;
             form.AddField("screenshot", Convert.ToBase64String(File.ReadAllBytes(shot)));
         }
-        form.AddField("quiet", quiet ? "1" : "0");
         pastebin = new WWW(ScriptUrl("pastebin"), form);
         GoInto(Menu.SendGame);
         yield return pastebin;
+        // The email window, for the player to describe the bug, with the link to the game file sent.
+        if (!quiet && pastebin != null && pastebin.text.StartsWith("OK "))
+            OpenURL("mailto:bugs@game-site.example?subject=Bug%20report&body=" + Uri.EscapeDataString(pastebin.text.Substring(3).Trim()), true);
     }
 
     bool GameButton(string prefix, GameInfo info)
@@ -966,7 +968,7 @@ public partial class UI : MonoBehaviour
 
     Texture TradeReceiveIcon(int i)
     {
-        return null;
+        return GeneratedIcons.Get(TradeReceiveText(i));
     }
 
     string TradeOfferText(int i)
@@ -976,6 +978,6 @@ public partial class UI : MonoBehaviour
 
     Texture TradeOfferIcon(int i)
     {
-        return null;
+        return GeneratedIcons.Get(TradeOfferText(i));
     }
 }

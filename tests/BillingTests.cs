@@ -48,7 +48,7 @@ public class BillingTests {
 	[Fact]
 	public void GeneratedIconsGivesPresentIconsOnly() {
 		TestGame.Start();
-		Assert.Equal("sword", GeneratedIcons.Get("sword").name);
+		Assert.Equal("dagger", GeneratedIcons.Get("dagger").name);
 		Assert.Null(GeneratedIcons.Get("missing"));
 	}
 }

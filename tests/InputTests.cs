@@ -60,6 +60,9 @@ public class InputTests {
 		Assert.Contains("[Press a key...]", TestGame.Click("[Space] or [J2]"));
 		Engine.PressKey(KeyCode.J);
 		Assert.Contains("[[J] or [J2]]", Engine.RunUntilIdle());
+		TestGame.Click("[J] or [J2]");
+		Engine.PressKey(KeyCode.Escape); // cancels the choice, and is not taken as Back too
+		Assert.Contains("[[J] or [J2]]", Engine.RunUntilIdle());
 		TestGame.Click("Back");
 		TestGame.Start(prefs);
 		TestGame.Click("Back");

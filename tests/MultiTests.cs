@@ -49,44 +49,44 @@ public class MultiTests {
 		Assert.Equal(UIMode.None, UI.mode);
 	}
 
-	// In a game with a server up, Bob offers a shield and the trade menu opens; the player offers what he carries.
-	static (PlayerInfo me, PlayerInfo bob, Item sword, Item shield) StartTrade() {
+	// In a game with a server up, Bob offers a bow and the trade menu opens; the player offers what he carries.
+	static (PlayerInfo me, PlayerInfo bob, Item dagger, Item bow) StartTrade() {
 		StartAsMember();
 		TestGame.Click("Play");
-		var sword = new GameObject("Sword").AddComponent<Item>();
-		var shield = new GameObject("Shield").AddComponent<Item>();
-		Player.creature.equipmentSlots = new[] { sword, null };
+		var dagger = new GameObject("dagger").AddComponent<Item>();
+		var bow = new GameObject("short bow").AddComponent<Item>();
+		Player.creature.equipmentSlots = new[] { dagger, null };
 		Network.InitializeServer(32, 25000, false);
 		Engine.RunUntilIdle(); // the server's start reaches the UI, which makes the player's PlayerInfo
 		var me = PlayerInfo.all[0];
 		var bob = new GameObject("Bob").AddComponent<PlayerInfo>();
 		bob.playerName = "Bob";
-		bob.SendOfferItems(me, new[] { shield });
+		bob.SendOfferItems(me, new[] { bow });
 		var screen = Engine.RunUntilIdle();
 		Assert.Contains("Bob offers...", screen);
-		Assert.Contains("[Shield] (off)", screen);
+		Assert.Contains("[short bow] <short bow> (off)", screen); // the icon that GeneratedIcons gives for its name
 		TestGame.Click("Trade items...");
-		return (me, bob, sword, shield);
+		return (me, bob, dagger, bow);
 	}
 
 	[Fact]
 	public void OfferReachesFriendAndConfirmedTradeSwaps() {
-		var (me, bob, sword, shield) = StartTrade();
-		Assert.Equal(new[] { sword }, me.tradeReceiveItems);
+		var (me, bob, dagger, bow) = StartTrade();
+		Assert.Equal(new[] { dagger }, me.tradeReceiveItems);
 		bob.ConfirmTradeWith(me);
 		TestGame.Click("Trade!");
-		Assert.Equal(new[] { shield, null }, Player.creature.equipmentSlots);
+		Assert.Equal(new[] { bow, null }, Player.creature.equipmentSlots);
 		Assert.Equal(UIMode.None, UI.mode);
 		Assert.Empty(bob.tradeReceiveItems);
 	}
 
 	[Fact]
 	public void ClickingAnOfferedItemTakesItBack() {
-		var (me, bob, sword, shield) = StartTrade();
-		Assert.Contains("[Sword]", Engine.screen);
-		var screen = TestGame.Click("Sword");
+		var (me, bob, dagger, bow) = StartTrade();
+		Assert.Contains("[dagger] <dagger>", Engine.screen);
+		var screen = TestGame.Click("dagger");
 		Assert.Empty(me.tradeReceiveItems);
-		Assert.DoesNotContain("[Sword]", screen);
+		Assert.DoesNotContain("[dagger] <dagger>", screen);
 		Assert.Contains("[Trade!]", screen);
 	}
 }

@@ -1,3 +1,5 @@
+using System;
+using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
 
@@ -32,5 +34,26 @@ public class SiteTests {
 		Assert.Contains(screen, l => l.Contains("Welcome back, adventurer!\nBuild 216.1 fixes") && !l.Contains("@button"));
 		Assert.Contains("[Read the full news]", screen);
 		Assert.Contains("Build 216.1", screen);
+	}
+
+	// Each Bug Report button sends the game file, then opens an email whose body links the file sent.
+	[Fact]
+	public void BugReportOpensAnEmailWithTheSentGamesLink() {
+		TestGame.Start();
+		TestGame.Click("Play");
+		var opened = new List<string>();
+		Engine.output = l => { if(l.StartsWith("Open URL: ")) opened.Add(l.Substring(10)); };
+		Engine.PressKey(KeyCode.Escape);
+		Engine.RunUntilIdle();
+		TestGame.Click("I found a bug...");
+		foreach(var button in new[] { "Send game file...", "Send screenshot and game file..." }) {
+			Assert.Contains("[" + button + "]", TestGame.Click(button)); // back on Bug Report once sent
+			var url = opened[opened.Count - 1];
+			Assert.StartsWith("mailto:bugs@game-site.example?", url);
+			var game = new WWW(Uri.UnescapeDataString(url.Substring(url.IndexOf("body=") + 5)));
+			Engine.RunUntilIdle();
+			Assert.Equal(Dungeon.instance.CurrentGameSaveData(), game.text);
+		}
+		Assert.Equal(2, opened.Count);
 	}
 }

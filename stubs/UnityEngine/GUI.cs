@@ -68,12 +68,14 @@ namespace UnityEngine {
 				DoLabel(c.image);
 		}
 
-		internal static bool DoButton(string text) {
+		// A button with both text and an icon shows the icon's name after the text: "[dagger] <dagger>".
+		internal static bool DoButton(string text, GUIContent content = null) {
 			if (pass == null)
 				return false;
 			text = text ?? "";
 			if (repaint) {
-				lines.Add("[" + text + "]" + Off);
+				var icon = content != null && !string.IsNullOrEmpty(content.text) && content.image ? " <" + TexName(content.image) + ">" : "";
+				lines.Add("[" + text + "]" + icon + Off);
 				return false;
 			}
 			return Clicked(text);

@@ -10,10 +10,10 @@ namespace UnityEngine {
 		public static void Label(GUIContent content, GUIStyle style, params GUILayoutOption[] options) => GUI.DoLabel(content);
 		public static bool Button(string text, params GUILayoutOption[] options) => GUI.DoButton(text);
 		public static bool Button(Texture image, params GUILayoutOption[] options) => GUI.DoButton(GUI.TexName(image));
-		public static bool Button(GUIContent content, params GUILayoutOption[] options) => GUI.DoButton(GUI.ContentText(content));
+		public static bool Button(GUIContent content, params GUILayoutOption[] options) => GUI.DoButton(GUI.ContentText(content), content);
 		public static bool Button(string text, GUIStyle style, params GUILayoutOption[] options) => GUI.DoButton(text);
 		public static bool Button(Texture image, GUIStyle style, params GUILayoutOption[] options) => GUI.DoButton(GUI.TexName(image));
-		public static bool Button(GUIContent content, GUIStyle style, params GUILayoutOption[] options) => GUI.DoButton(GUI.ContentText(content));
+		public static bool Button(GUIContent content, GUIStyle style, params GUILayoutOption[] options) => GUI.DoButton(GUI.ContentText(content), content);
 		public static bool Toggle(bool value, string text, params GUILayoutOption[] options) => GUI.DoToggle(value, text);
 		// Text drawn in a style's own font shows that font's name, so toggles in several fonts can be told apart.
 		public static bool Toggle(bool value, string text, GUIStyle style, params GUILayoutOption[] options) =>
