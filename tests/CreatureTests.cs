@@ -13,7 +13,7 @@ public class CreatureTests {
 		return d;
 	}
 
-	static Creature Spawn(Dungeon d, string type, Room room, float x, float z) {
+	internal static Creature Spawn(Dungeon d, string type, Room room, float x, float z) {
 		var t = Array.Find(d.monsterTypes, m => m.name == type);
 		return d.Spawn(t, room, new Vector3(x, room.FloorY(), z));
 	}

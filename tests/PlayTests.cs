@@ -1,4 +1,3 @@
-using System;
 using UnityEngine;
 using Xunit;
 
@@ -24,7 +23,7 @@ public class PlayTests {
 		Assert.True(Player.IsResting());
 		Assert.True(player.timeUsed - used >= 0.19f); // standing still, yet its time passes
 		var hall = Dungeon.instance.rooms[0];
-		var rat = Dungeon.instance.Spawn(Array.Find(Dungeon.instance.monsterTypes, m => m.name == "rat"), hall, new Vector3(hall.xMin + 5, 0, -2));
+		var rat = CreatureTests.Spawn(Dungeon.instance, "rat", hall, hall.xMin + 5, -2);
 		rat.control = new Vector2(1, 0);
 		Frames(2);
 		Assert.False(Player.IsResting());
