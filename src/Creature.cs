@@ -76,7 +76,7 @@ public virtual void Proceed(float deltaT) {
             controlAttackNow = false;
             // Only the part of the step that the attack actually used is charged: with 0.05
             // remaining and deltaT 0.2, the remainder drops to -0.15, so 0.05 counts as used.
-            usedTime += -attackTimeRemaining;
+            usedTime += deltaT + attackTimeRemaining;
             attackTimeRemaining = 0;
         } else usedTime += deltaT;
     }

@@ -98,17 +98,17 @@ public class CreatureTests {
 		var d = Build();
 		var player = Player.creature;
 		var rat = Spawn(d, "rat", d.rooms[0], player.transform.position.x + 0.8f, 0);
-		player.attackTime = 0.5f;
+		player.attackTime = 0.45f;
 		player.controlAttackNow = true;
 		player.Proceed(0.2f);
 		Assert.Equal(rat, player.attackTarget);
 		Assert.Equal(3, rat.hp);
-		player.Proceed(0.2f); // 0.3 remaining -> 0.1 crosses the hit point 0.25
+		player.Proceed(0.2f); // 0.25 remaining -> 0.05 crosses the hit point 0.225
 		Assert.Equal(1, rat.hp);
-		player.Proceed(0.2f); // 0.1 remaining: only 0.1 of this step is used
+		player.Proceed(0.2f); // 0.05 remaining: only 0.05 of this step is used
 		Assert.Equal(1, rat.hp);
 		Assert.False(player.attacking);
-		Assert.Equal(0.5f, player.timeUsed, 4);
+		Assert.Equal(0.45f, player.timeUsed, 4);
 	}
 
 	[Fact]
