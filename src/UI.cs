@@ -1707,10 +1707,10 @@ public partial class UI : MonoBehaviour
             preferredClassIndex = classPopup.Select() - 1;
             if (oldClassIndex != preferredClassIndex)
             {
-                preferredClass = CharacterClass.all[preferredClassIndex];
+                preferredClass = preferredClassIndex < 0 ? null : CharacterClass.all[preferredClassIndex];
                 alignmentPopup = null;
                 preferredAlignmentIndex = 0;
-                preferredAlignment = preferredClass.alignments[preferredAlignmentIndex];
+                preferredAlignment = preferredClass == null ? null : preferredClass.alignments[preferredAlignmentIndex];
             }
         }
 
