@@ -204,13 +204,11 @@ public partial class UI : MonoBehaviour
                     
                     GUILayout.BeginHorizontal(GUILayout.Width(360));
 
-                    GUIStyle oneButton = menuButton;
-
-                    if (input.Button("Options", oneButton)) GoInto(Menu.Options);
+                    if (input.Button("Options", menuButton)) GoInto(Menu.Options);
 
                     GUILayout.FlexibleSpace();
 
-                    if (input.Button("Help", oneButton)) DoHelp("index");
+                    if (input.Button("Help", menuButton)) DoHelp("index");
 
                     GUILayout.EndHorizontal();
 
@@ -868,8 +866,7 @@ public partial class UI : MonoBehaviour
                             GUILayout.BeginVertical();
                             GUILayout.BeginHorizontal();
                             GUILayout.Label(hs.score.ToString(), mStyle, GUILayout.Width(35));
-                            var chstr = hs.character + ", level " + hs.level + " " + hs.race;
-                            GUILayout.Label(chstr, mStyle, GUILayout.Width(250));
+                            GUILayout.Label(hs.character + ", level " + hs.level + " " + hs.race, mStyle, GUILayout.Width(250));
                             GUILayout.Label(Mathf.RoundToInt((hs.depth + 9) * 100 / 30) + "'", mStyle, GUILayout.Width(35));
                             GUILayout.EndHorizontal();
                             GUILayout.Label(hs.end, eStyle, GUILayout.Width(320));
@@ -1110,7 +1107,6 @@ public partial class UI : MonoBehaviour
                     GUILayout.EndHorizontal();
 
                     GUILayout.BeginHorizontal();
-                    Font[] fonts = this.fonts;
                     GUILayout.Label("Font:", labelRightStyle, GUILayout.Width(100));
                     GUILayout.Space(menuWidth);
                     var style = new GUIStyle("FontButton");
@@ -1462,7 +1458,7 @@ public partial class UI : MonoBehaviour
                         GUILayout.Label("Email of friend:", GUILayout.ExpandWidth(false));
                         newFriend = input.TextField(newFriend, 100, GUILayout.ExpandWidth(true));
                         GUILayout.EndHorizontal();
-                        GUI.enabled = newFriend.Length > 5 && newFriend.IndexOf("@"[0]) > 0 && newFriend.IndexOf("."[0]) >= 0;
+                        GUI.enabled = newFriend.Length > 5 && newFriend.IndexOf('@') > 0 && newFriend.IndexOf('.') >= 0;
                     }
                     else
                     {
