@@ -1046,13 +1046,13 @@ public partial class UI : MonoBehaviour
                 break;
             case Menu.OptionsVideo:
                 {
-                    const int menuWidth = 10;
+                    const int labelGap = 10;
 
                     if (!mobile)
                     {
                         GUILayout.BeginHorizontal();
                         GUILayout.Label("Quality:", labelRightStyle, GUILayout.Width(100));
-                        GUILayout.Space(menuWidth);
+                        GUILayout.Space(labelGap);
                         if (qualityChoice < 0) qualityChoice = QualitySettings.GetQualityLevel();
                         qualityChoice = Mathf.RoundToInt(input.HorizontalSlider(qualityChoice, 0, QualitySettings.names.Length - 1, 1, GUILayout.Width(120)));
                         GUILayout.Label(QualitySettings.names[qualityChoice], GUILayout.Width(100));
@@ -1071,7 +1071,7 @@ public partial class UI : MonoBehaviour
 
                     GUILayout.BeginHorizontal();
                     GUILayout.Label("Brightness:", labelRightStyle, GUILayout.Width(100));
-                    GUILayout.Space(menuWidth);
+                    GUILayout.Space(labelGap);
                     float newBrightness = Mathf.Round(20 * input.HorizontalSlider(brightness, 0.5f, 1.55f, 0.05f, GUILayout.Width(120))) / 20;
                     if (newBrightness != brightness)
                     {
@@ -1083,21 +1083,21 @@ public partial class UI : MonoBehaviour
 
                     GUILayout.BeginHorizontal();
                     GUILayout.Label("UI Size:", labelRightStyle, GUILayout.Width(100));
-                    GUILayout.Space(menuWidth);
+                    GUILayout.Space(labelGap);
                     GUI.enabled = uiScale > 0.5f;
-                    bool foundIt = false;
+                    bool uiScaleChanged = false;
                     if (input.Button(minusIcon))
                     {
                         uiScale -= 0.125f;
-                        foundIt = true;
+                        uiScaleChanged = true;
                     }
                     GUI.enabled = uiScale < 2;
                     if (input.Button(plusIcon))
                     {
                         uiScale += 0.125f;
-                        foundIt = true;
+                        uiScaleChanged = true;
                     }
-                    if (foundIt)
+                    if (uiScaleChanged)
                     {
                         PlayerPrefs.SetFloat("uiScale", uiScale);
                         StartCoroutine(UpdateQuality());
@@ -1108,7 +1108,7 @@ public partial class UI : MonoBehaviour
 
                     GUILayout.BeginHorizontal();
                     GUILayout.Label("Font:", labelRightStyle, GUILayout.Width(100));
-                    GUILayout.Space(menuWidth);
+                    GUILayout.Space(labelGap);
                     var style = new GUIStyle("FontButton");
 
                     for (var f = 0; f < fonts.Length; ++f)
@@ -1184,7 +1184,7 @@ public partial class UI : MonoBehaviour
                         GUI.enabled = !Application.isWebPlayer || fullScreenChoice;
                         GUILayout.BeginHorizontal();
                         GUILayout.Label("Resolution:", labelRightStyle, GUILayout.Width(100));
-                        GUILayout.Space(menuWidth);
+                        GUILayout.Space(labelGap);
                         if (resolutionChoice < 0 || resolutionChoice >= res.Length)
                         {
                             resolutionChoice = -1;
