@@ -104,11 +104,10 @@ public virtual void Proceed(float deltaT) {
         var targetZ = fixedZ;
         if (climbZone) targetZ = fixedZ + climbZOffset;
         else if (tame.On() || peace.On()) {
-            var zSz = monsterType.zSize;
             // Small tame or peaceful creatures stay one third of the way from the player's depth
             // toward minCreatureZ; larger ones do the same toward the room's far limit. For
             // example, with a player z of 0 and minCreatureZ of -3, the target is -2.
-            if (zSz < 0.4f) targetZ = (Player.creature.fixedZ + minCreatureZ * 2) / 3;
+            if (monsterType.zSize < 0.4f) targetZ = (Player.creature.fixedZ + minCreatureZ * 2) / 3;
             else targetZ = (Player.creature.fixedZ + (!currentRoom.isPassage ? maxCreatureZ : maxCreatureZPassage) * 2) / 3;
         }
         // Close to a plain location target (within 3 units), the creature moves to that target's
@@ -198,15 +197,15 @@ public virtual void Proceed(float deltaT) {
                             if (obsInfo.hit) {
                                 // try y
                                 step = transform.position + new Vector3(0, movement.y, movement.z);
-                                var t = Dungeon.instance.TryMoveCreatureAt(transform.position, step, this);
-                                if (t.hit) {
-                                    if (t.creature && !obsInfo.creature) obsInfo = t;
+                                var tryY = Dungeon.instance.TryMoveCreatureAt(transform.position, step, this);
+                                if (tryY.hit) {
+                                    if (tryY.creature && !obsInfo.creature) obsInfo = tryY;
                                     
                                     // try y without z
                                     step = transform.position + new Vector3(0, movement.y, 0);
-                                    var tt = Dungeon.instance.TryMoveCreatureAt(transform.position, step, this);
-                                    if (tt.hit) {
-                                        if (tt.creature && !obsInfo.creature) obsInfo = tt;
+                                    var tryYNoZ = Dungeon.instance.TryMoveCreatureAt(transform.position, step, this);
+                                    if (tryYNoZ.hit) {
+                                        if (tryYNoZ.creature && !obsInfo.creature) obsInfo = tryYNoZ;
                                         
                                         obstructed = true;
                                     }
@@ -227,9 +226,9 @@ public virtual void Proceed(float deltaT) {
                         } else if (movement.z != 0) {
                             if (movement.x != 0 || movement.y != 0) {
                                 step = transform.position + new Vector3(movement.x, movement.y, 0);
-                                var t = Dungeon.instance.TryMoveCreatureAt(transform.position, step, this);
-                                if (t.hit) {
-                                    if (t.creature && !obsInfo.creature) obsInfo = t;
+                                var tryXY = Dungeon.instance.TryMoveCreatureAt(transform.position, step, this);
+                                if (tryXY.hit) {
+                                    if (tryXY.creature && !obsInfo.creature) obsInfo = tryXY;
                                     obstructed = true;
                                 }
                             }
@@ -238,9 +237,9 @@ public virtual void Proceed(float deltaT) {
                             // is obstructed.
                             if (movement.x == 0 && movement.y == 0 || obstructed) {
                                 step = transform.position + new Vector3(0, 0, movement.z);
-                                var t = Dungeon.instance.TryMoveCreatureAt(transform.position, step, this);
-                                if (t.hit) {
-                                    if (t.creature && !obsInfo.creature) obsInfo = t;
+                                var tryZ = Dungeon.instance.TryMoveCreatureAt(transform.position, step, this);
+                                if (tryZ.hit) {
+                                    if (tryZ.creature && !obsInfo.creature) obsInfo = tryZ;
                                     obstructed = true;
                                 } else obstructed = false;
                             }
@@ -254,18 +253,18 @@ public virtual void Proceed(float deltaT) {
                                 var overlap = Mathf.Abs(monsterType.xSize - monsterType.zSize);
                                 if (overlap > 0) {
                                     flee.Set(false); // can get through if try other direction first
-                                    // An overlap of 0.3 probes t = 0.05, 0.15, 0.25, 0.35 and
+                                    // An overlap of 0.3 probes offsets of 0.05, 0.15, 0.25, 0.35 and
                                     // 0.45.
-                                    for (float t = 0.05f; t < overlap + 0.151f; t += 0.1f) {
-                                        step = transform.position + new Vector3(t, 0, 0);
-                                        var t1 = Dungeon.instance.TryMoveCreatureAt(transform.position, step, this);
-                                        if (!t1.hit) {
+                                    for (float offset = 0.05f; offset < overlap + 0.151f; offset += 0.1f) {
+                                        step = transform.position + new Vector3(offset, 0, 0);
+                                        var probe = Dungeon.instance.TryMoveCreatureAt(transform.position, step, this);
+                                        if (!probe.hit) {
                                             obstructed = false;
                                             break;
                                         }
-                                        step = transform.position + new Vector3(-t, 0, 0);
-                                        t1 = Dungeon.instance.TryMoveCreatureAt(transform.position, step, this);
-                                        if (!t1.hit) {
+                                        step = transform.position + new Vector3(-offset, 0, 0);
+                                        probe = Dungeon.instance.TryMoveCreatureAt(transform.position, step, this);
+                                        if (!probe.hit) {
                                             obstructed = false;
                                             break;
                                         }
@@ -326,8 +325,8 @@ public virtual void Proceed(float deltaT) {
                     } else {
                         // Each move in a clear way checks for special walls at the new x; with
                         // none present, the trigger state is reset to -1.
-                        var t = currentRoom.SpecialWallsAt(transform.position.x);
-                        if (t) t.OnMonsterMoving(this);
+                        var wall = currentRoom.SpecialWallsAt(transform.position.x);
+                        if (wall) wall.OnMonsterMoving(this);
                         else specialWallTriggerState = -1;
 
                         currentRoom.UpdateClimbZoneInfo(this);
@@ -435,15 +434,15 @@ public virtual void Proceed(float deltaT) {
             if (faceDirectionTarget != Vector3.zero) 
                 faceDirection = Vector3.RotateTowards(faceDirection, faceDirectionTarget, rotateSpeed * .25f * Mathf.Deg2Rad * deltaT, 1000f);
             if (faceDirection.y != 0) {
-                var t2 = faceDirection;
+                var direction = faceDirection;
                 // A vertical face component tilts the model's parent by up to 50 degrees, while
                 // the body itself turns only in the horizontal plane.
-                if (_animation) _animation.transform.parent.localRotation = Quaternion.Euler(t2.y * -50, 0, 0);
-                t2.y = 0;
-                if (t2 != Vector3.zero) transform.localRotation = Quaternion.LookRotation(t2);
+                if (_animation) _animation.transform.parent.localRotation = Quaternion.Euler(direction.y * -50, 0, 0);
+                direction.y = 0;
+                if (direction != Vector3.zero) transform.localRotation = Quaternion.LookRotation(direction);
             } else if (faceDirection != Vector3.zero) {
-                var t = Quaternion.LookRotation(faceDirection);
-                if (transform.localRotation != t) transform.localRotation = t; // don't set every frame, since Unity forces recalculation of renderer bounds
+                var rotation = Quaternion.LookRotation(faceDirection);
+                if (transform.localRotation != rotation) transform.localRotation = rotation; // don't set every frame, since Unity forces recalculation of renderer bounds
             }
             // Setting the rotation must not move the creature, so any position change is undone.
             if (transform.position != oldPos) transform.position = oldPos;
