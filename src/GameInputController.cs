@@ -80,22 +80,22 @@ public class GameInputKey : GameInputField {
 			string.Empty;
 	}
 	public override string FullLabelText(bool includeJoysticks) {
-		var t1 = KeyLabel(key);
-		if(!string.IsNullOrEmpty(t1))
-			t1 = "["+t1+"]";
-		string t2 = null;
+		var keyText = KeyLabel(key);
+		if(!string.IsNullOrEmpty(keyText))
+			keyText = "["+keyText+"]";
+		string altText = null;
 		if(!string.IsNullOrEmpty(joyAxis)) {
 			if(includeJoysticks)
-				t2 = (joyAxisPositive ? "+" : "-")+joyAxis;
+				altText = (joyAxisPositive ? "+" : "-")+joyAxis;
 		}
 		else {
 			if(includeJoysticks || !IsJoystick(altKey))
-				t2 = KeyLabel(altKey);
-			if(!string.IsNullOrEmpty(t2))
-				t2 = "["+t2+"]";
+				altText = KeyLabel(altKey);
+			if(!string.IsNullOrEmpty(altText))
+				altText = "["+altText+"]";
 		}
-		return (string.IsNullOrEmpty(t1) ? string.Empty : t1)+(string.IsNullOrEmpty(t2) ? string.Empty :
-			(string.IsNullOrEmpty(t1) ? t2 : " or "+t2));
+		return (string.IsNullOrEmpty(keyText) ? string.Empty : keyText)+(string.IsNullOrEmpty(altText) ? string.Empty :
+			(string.IsNullOrEmpty(keyText) ? altText : " or "+altText));
 	}
 	public override bool Pressed() {
 		if(!string.IsNullOrEmpty(joyAxis)) {

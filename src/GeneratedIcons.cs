@@ -15,9 +15,9 @@ public class GeneratedIcons : MonoBehaviour {
 		}
 	}
 	public static Texture2D Get(string key) {
-		Texture2D state = null;
-		if(dict.TryGetValue(key, out state))
-			return state;
+		Texture2D icon = null;
+		if(dict.TryGetValue(key, out icon))
+			return icon;
 		Debug.LogError("Icon not found: "+key);
 		return null;
 	}
